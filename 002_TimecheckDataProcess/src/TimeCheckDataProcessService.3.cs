@@ -5,7 +5,6 @@ using System.ServiceProcess;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using ClsLib;
 using System.Net.Mail;
 using System.Web;
 using System.Configuration.Install;
