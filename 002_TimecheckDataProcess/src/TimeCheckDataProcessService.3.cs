@@ -112,11 +112,11 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                         for (int i = 0; i < dtbLeave.Rows.Count; i++)
                         {
                             strLeaveDay = CheckLeave
-                                (datInDate, dtbLeave.Rows[0]["Leave_FromDate"].ToString(),
-                                dtbLeave.Rows[0]["Leave_ToDate"].ToString(), dtbLeave.Rows[0]["Leave_SessionFrom"].ToString(),
-                                dtbLeave.Rows[0]["Leave_SessionTo"].ToString());
+                                (datInDate, dtbLeave.Rows[i]["Leave_FromDate"].ToString(),
+                                dtbLeave.Rows[i]["Leave_ToDate"].ToString(), dtbLeave.Rows[i]["Leave_SessionFrom"].ToString(),
+                                dtbLeave.Rows[i]["Leave_SessionTo"].ToString());
 
-                            strLeaveStatus = GetLeaveCategory(dtbLeave.Rows[0]["Type"].ToString());
+                            strLeaveStatus = GetLeaveCategory(dtbLeave.Rows[i]["Type"].ToString());
 
                             if (strLeaveStatus != string.Empty && strLeaveStatus == "Leave")
                             {
@@ -1563,7 +1563,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                 else
                 {
                     UpdateAttendance_PunchesNotAvailed(inProcess_Rec_ID, inEmployee_Id, inEmployee_Code_Id, inDate,
-                        blnbreakdatachange, intYearSettingId, intShiftSettingId, datInDate, dtbShiftDetails, datShiftWorkingHours, dteTotalShiftWorkinghrs, 0, intCheckHoliday, dtbLeave,
+                        blnbreakdatachange, intYearSettingId, intShiftSettingId, datInDate, dtbShiftDetails, datShiftWorkingHours, dteTotalShiftWorkinghrs, intAdditionalWeekOff, intCheckHoliday, dtbLeave,
                      EarlyEntryCalc, lateExitCalc, Fnleavecategory, strLeaveStatus);
                 }
                 UpdateAttendanceAsAbsentOnOffAndHolidayDates(inEmployee_Code_Id, datInDate, gintCompanyId);

@@ -472,12 +472,12 @@ namespace TimecheckDataProcess
                         dsLastOutPunchType1 = objDatafunction.ExeQuery(strQuery1, "TA_Tbl_ClockDetails");
                         if ((dsLastOutPunchType1.Rows.Count > 0) && (dsLastOutPunchType1.Rows[0]["LastOut"] != DBNull.Value) && (dsLastOutPunchType1.Rows[0]["LastOut"].ToString() != string.Empty))
                         {
-                            strQuery1 = Convert.ToString(dsLastOutPunchType1.Rows[0]["LastOut"]);
+                            strInPunchTime = Convert.ToString(dsLastOutPunchType1.Rows[0]["LastOut"]);
                         }
                     }
                 }
 
-                return strQuery1;
+                return strInPunchTime;
 
             }
             catch (Exception ex)
