@@ -1,0 +1,86 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using TimecheckDataProcess;
+using Xunit;
+
+namespace Timecheck.Tests
+{
+    /// <summary>S1, S2, S7: the service's start, its pass over the companies, and a failing row.</summary>
+    public class PassTests
+    {
+        public PassTests()
+        {
+            Db.Clear();
+        }
+
+        static void Call(TimeCheckDataProcessService service, string method, params object[] args)
+        {
+            typeof(TimeCheckDataProcessService).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, args);
+        }
+
+        static long Count(string sql, params object[] values)
+        {
+            return Convert.ToInt64(Db.Table(sql, values).Rows[0][0]);
+        }
+
+        [Fact]
+        public void S1_OnStartRunsPassesOnTheTimerAndOnStopStopsIt()
+        {
+            int company = Seed.Company("Acme", Seed.Today.AddDays(-2));
+            Seed.Employee("E1", company);
+            using (TimeCheckDataProcessService service = new TimeCheckDataProcessService())
+            {
+                Assert.Equal(180000, service.timer.Interval);
+                service.timer.Interval = 100;
+                Call(service, "OnStart", new object[] { new string[0] });
+                for (int i = 0; i < 300 && Count("SELECT COUNT(*) FROM TA_Tbl_ProcessedData WHERE ProcessFlag = 1") < 2; i++) Thread.Sleep(100);
+                service.timer.Interval = 180000;
+                for (int i = 0; i < 100 && !service.timer.Enabled; i++) Thread.Sleep(100);
+                Call(service, "OnStop");
+                Assert.False(service.timer.Enabled);
+            }
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM TA_Tbl_ProcessedData WHERE ProcessFlag = 1"));
+        }
+
+        [Fact]
+        public void S2_PassFillsAndProcessesTheRowsOfEveryEmployeeOfEveryCompany()
+        {
+            int first = Seed.Company("Acme", Seed.Today.AddDays(-3));
+            int second = Seed.Company("Bolt", Seed.Today.AddDays(-2));
+            int plant = Seed.Level("Plant", Seed.Level("Works", second));
+            int shift = Seed.DayShift(first);
+            int e1 = Seed.Employee("A1", first);
+            Seed.AssignShift(e1, shift, Seed.Today.AddDays(-30));
+            Seed.Employee("B1", second);
+            Seed.Employee("B2", plant);
+
+            Db.RunPass();
+
+            DataTable rows = Db.Table("SELECT Employee_Code_Id, Date, ProcessFlag, Attendance FROM TA_Tbl_ProcessedData ORDER BY Employee_Code_Id, Date");
+            Assert.Equal(new[] { "A1", "A1", "A1", "B1", "B1", "B2", "B2" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["Employee_Code_Id"]));
+            Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal("1", Convert.ToString(r["ProcessFlag"])));
+            Assert.Equal(Seed.Today.AddDays(-2), (DateTime)rows.Rows[0]["Date"]);
+            Assert.Equal(Seed.Today, (DateTime)rows.Rows[6]["Date"]);
+        }
+
+        [Fact]
+        public void S7_FailingRowIsFlaggedWithItsMessageAndLogged()
+        {
+            int company = Seed.Company("Acme", Seed.Today.AddDays(-2));
+            Seed.Employee("E1", company);
+            DateTime day = Seed.Today.AddDays(-1);
+            Seed.Punch("E1", day.AddHours(9), day.AddHours(18));
+
+            Db.RunPass();
+
+            DataRow row = Seed.Row("E1", day);
+            Assert.Equal("1", Convert.ToString(row["IsErrored"]));
+            Assert.NotEqual("", Convert.ToString(row["ErrorMessage"]));
+            Assert.Contains(Db.EventLogMessages(), m => m.Contains("ProcessRecID : " + row["Process_Rec_ID"]));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM TA_Tbl_ProcessedData WHERE ProcessFlag = 0 AND IsErrored = 0"));
+        }
+    }
+}
