@@ -70,7 +70,9 @@ namespace Timecheck.Tests
         public void S7_FailingRowIsFlaggedWithItsMessageAndLogged()
         {
             int company = Seed.Company("Acme", Seed.Today.AddDays(-2));
-            Seed.Employee("E1", company);
+            int shift = Seed.DayShift(company);
+            Db.Exec("UPDATE TA_Tbl_Shifts SET Shift_EndTime = '18:75 PM' WHERE ShiftId = ?", shift);
+            Seed.AssignShift(Seed.Employee("E1", company), shift, Seed.Today.AddDays(-30));
             DateTime day = Seed.Today.AddDays(-1);
             Seed.Punch("E1", day.AddHours(9), day.AddHours(18));
 
