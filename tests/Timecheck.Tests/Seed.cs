@@ -26,12 +26,12 @@ namespace Timecheck.Tests
             return Db.Insert("INSERT INTO TA_Tbl_Employees (Employee_Code_Id, LevelId, Date_Of_Joining) VALUES (?, ?, ?)", code, levelId, new DateTime(2020, 1, 1));
         }
 
-        /// <summary>09:00 AM to 06:00 PM, halves split by lunch 01:00 PM to 02:00 PM, 8 working hours.</summary>
+        /// <summary>09:00 AM to 06:00 PM, halves split by lunch 01:00 PM to 02:00 PM, 8 working hours, 10 minutes' grace.</summary>
         public static int DayShift(int companyId)
         {
             return Db.Insert("INSERT INTO TA_Tbl_Shifts (CompanyId, Shift_Name, Shift_StartTime, Shift_EndTime, Shift_FirstHalf_EndTime, Shift_SecondHalf_StartTime, "
-                + "Shift_BreakStartTime2, Shift_BreakEndTime2, Shift_TotalWorkingHours, Shift_FirstHalfWorkingHours, Shift_SecondHalfWorkingHours) "
-                + "VALUES (?, 'General', '09:00 AM', '06:00 PM', '01:00 PM', '02:00 PM', '01:00 PM', '02:00 PM', '08:00', '04:00', '04:00')", companyId);
+                + "Shift_BreakStartTime2, Shift_BreakEndTime2, Shift_TotalWorkingHours, Shift_FirstHalfWorkingHours, Shift_SecondHalfWorkingHours, Shift_GraceInTime) "
+                + "VALUES (?, 'General', '09:00 AM', '06:00 PM', '01:00 PM', '02:00 PM', '01:00 PM', '02:00 PM', '08:00', '04:00', '04:00', '00:10')", companyId);
         }
 
         public static void AssignShift(int employeeId, int shiftId, DateTime from)
