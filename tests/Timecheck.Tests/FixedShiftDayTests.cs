@@ -198,5 +198,16 @@ namespace Timecheck.Tests
 
             Assert.Equal(new[] { "04:00", "08:00" }, new[] { holidayRate, Text(Seed.Row("E1", day), "HolOT") });
         }
+
+        [Fact]
+        public void OutPunchWithoutATypeLeavesOutpunchEmpty()
+        {
+            Seed.Punch("E1", day.AddHours(9), day.AddHours(18));
+            Db.Exec("UPDATE TA_Tbl_ClockDetails SET Clk_OutPunchType = NULL");
+
+            Db.RunPass();
+
+            Assert.Equal(new[] { "Present", "" }, new[] { Text(Seed.Row("E1", day), "Attendance"), Text(Seed.Row("E1", day), "Outpunch") });
+        }
     }
 }
