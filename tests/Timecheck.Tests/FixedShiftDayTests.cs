@@ -209,5 +209,19 @@ namespace Timecheck.Tests
 
             Assert.Equal(new[] { "Present", "" }, new[] { Text(Seed.Row("E1", day), "Attendance"), Text(Seed.Row("E1", day), "Outpunch") });
         }
+
+        [Fact]
+        public void TemporaryWeekdayClosesTheShiftEarly()
+        {
+            int weekday = Db.Insert("INSERT INTO TA_Tbl_TemWeekday (TempWeekday_FromDate, TempWeekday_ToDate, ClosingTime, ShiftId) VALUES (?, ?, '01:00 PM', ?)", day, day, shift.ToString());
+            Db.Exec("INSERT INTO Ta_Tbl_Temporary_WeeklyOff_Levels (TempWeekday_Id, LevelId) VALUES (?, ?)", weekday, company);
+            Seed.Punch("E1", day.AddHours(9), day.AddHours(13));
+
+            Db.RunPass();
+
+            DataRow row = Seed.Row("E1", day);
+            Assert.Equal(new[] { "Present", "Present" }, new[] { Text(row, "FNAttendanceCode"), Text(row, "ANAttendanceCode") });
+            Assert.Equal(0, Number(row, "EarlyOutMins"));
+        }
     }
 }
