@@ -84,5 +84,17 @@ namespace Timecheck.Tests
             Assert.Contains(Db.EventLogMessages(), m => m.Contains("ProcessRecID : " + row["Process_Rec_ID"]));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM TA_Tbl_ProcessedData WHERE ProcessFlag = 0 AND IsErrored = 0"));
         }
+
+        [Fact]
+        public void S9_LicenceRowThatTheDecryptorRefusesStopsThePassBeforeAnyCompany()
+        {
+            Seed.Employee("E1", Seed.Company("Acme", Seed.Today.AddDays(-2)));
+            Db.Exec("INSERT INTO TA_Tbl_LIC_Details (PackageVersion) VALUES ('155.1')");
+
+            Db.RunPass();
+
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM TA_Tbl_ProcessedData"));
+            Assert.Contains(Db.EventLogMessages(), m => m.Contains("Timer_Elapsed") && m.Contains("CryptographicException"));
+        }
     }
 }
