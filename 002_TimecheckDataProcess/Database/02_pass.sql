@@ -104,22 +104,16 @@ BEGIN
     END WHILE;
 END //
 
--- Unprocessed, not errored rows of the company's employees.
+-- Unprocessed, not errored rows of the company's employees (its levels, put into the work table by
+-- Proc_Ta_GetChildrenLevels earlier in the same pass).
 CREATE PROCEDURE Proc_Ta_GettingUnProcessedDataForService(IN p_CompanyId INT)
 BEGIN
-    WITH RECURSIVE down (LevelId, Depth) AS (
-        SELECT LevelId, 0 FROM TA_Tbl_Levels WHERE LevelId = p_CompanyId
-        UNION ALL
-        SELECT l.LevelId, down.Depth + 1
-        FROM TA_Tbl_Levels l JOIN down ON l.ParentId = down.LevelId
-        WHERE down.Depth < 100
-    )
     SELECT p.Process_Rec_ID, p.Employee_Id, p.Employee_Code_Id, p.Date, p.InTime, p.Status,
            e.IsFlexible, e.OT_Eligible, e.CompOff_Eligible, e.LevelId
     FROM TA_Tbl_ProcessedData p
     JOIN TA_Tbl_Employees e ON e.Employee_Id = p.Employee_Id
-    WHERE e.LevelId IN (SELECT LevelId FROM down)
-      AND p.ProcessFlag = 0 AND p.IsErrored = 0
+    JOIN TA_Tbl_TempCompanyLevels t ON t.LevelId = e.LevelId AND t.CompanyId = p_CompanyId
+    WHERE p.ProcessFlag = 0 AND p.IsErrored = 0
     ORDER BY p.Employee_Id, p.Date;
 END //
 

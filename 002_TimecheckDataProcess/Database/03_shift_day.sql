@@ -85,14 +85,7 @@ END //
 CREATE PROCEDURE Proc_TA_CheckHolidayForService(IN p_FromDate VARCHAR(40), IN p_HolidayType VARCHAR(10),
                                                 IN p_EmployeeAutoId INT)
 BEGIN
-    SELECT COUNT(DISTINCT h.Holiday_Id) AS HolidayCount
-    FROM TA_Tbl_Employees e
-    JOIN TA_Tbl_HolidayLevels hl ON hl.LevelId = e.LevelId
-    JOIN TA_Tbl_Holidays h ON h.Holiday_Id = hl.Holiday_Id
-    WHERE e.Employee_Id = p_EmployeeAutoId
-      AND h.Holiday_Type = p_HolidayType
-      AND h.IsDeleted = 0
-      AND h.Holiday_Date = CAST(p_FromDate AS DATE);
+    CALL Proc_TA_CheckHolidayBasedOnLevel(p_FromDate, p_FromDate, p_HolidayType, p_EmployeeAutoId);
 END //
 
 -- Number of holidays of the type between the two dates ('yyyy-MM-dd') that apply to the employee's level.
