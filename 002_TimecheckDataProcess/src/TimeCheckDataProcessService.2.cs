@@ -122,7 +122,7 @@ namespace TimecheckDataProcess
                             strLeaveCategory = GetLeaveCategory(Convert.ToString(dtableLeaveDetails.Rows[int_leave]["Type"]));
                             if (strLeaveCategory != string.Empty && strLeaveCategory == "Leave")
                             {
-                                if (int.Parse(Convert.ToString(dtableLeaveDetails.Rows[int_leave]["LeaveType_id"])) > 0)
+                                if (dtableLeaveDetails.Rows[int_leave]["LeaveType_id"] != DBNull.Value && int.Parse(Convert.ToString(dtableLeaveDetails.Rows[int_leave]["LeaveType_id"])) > 0)
                                 {
                                     strLeaveType = GetLeaveType(int.Parse(Convert.ToString(dtableLeaveDetails.Rows[int_leave]["LeaveType_id"])));
                                     if (Convert.ToString(dtableLeaveDetails.Rows[int_leave]["Leave_SessionFrom"]) == "First half" && Convert.ToString(dtableLeaveDetails.Rows[int_leave]["Leave_SessionTo"]) == "Second half")
@@ -846,9 +846,6 @@ namespace TimecheckDataProcess
                                                     dtTemp = System.DateTime.Parse(strIndateTmSplit);
                                                     dtTemp = dtTemp.AddDays(1);
                                                     strIndateTmSplit = dtTemp.ToString();
-                                                    dtTemp = System.DateTime.Parse(dateString);
-                                                    dtTemp = dtTemp.AddDays(1);
-                                                    dateString = dtTemp.ToString("yyyy-MM-dd");
                                                 }
                                                 else if (blnShiftMidNight)
                                                 {
@@ -1002,6 +999,7 @@ namespace TimecheckDataProcess
                                 }
                                 if (!blnClosingNextDay && (Shift12amBool || blnShiftMidNight) && strClosingTime.Contains("AM") && anAttendance != "CL")
                                 {
+                                    dtmShiftsecondHalfStartDateTime = dtmShiftsecondHalfStartDateTime.AddDays(1);
                                     dtmShSecndHlfBegnTm = dtmShSecndHlfBegnTm.AddDays(1);
                                 }
                             }
@@ -1225,7 +1223,7 @@ namespace TimecheckDataProcess
                                 {
                                     TimeSpan tsTotalHrsClacu = new TimeSpan();
                                     TimeSpan tsTotalHrsClacu1 = new TimeSpan();
-                                    if (System.Convert.ToString(dtOTsetting.Rows[0]["DefinedWorkhrs"]) == "True")
+                                    if (dtOTsetting.Rows.Count > 0 && System.Convert.ToString(dtOTsetting.Rows[0]["DefinedWorkhrs"]) == "True")
                                     {
                                         if (tsActualHrsWork.TotalMinutes <= shiftEndingDateTime.TimeOfDay.TotalMinutes)
                                         {
@@ -1234,8 +1232,7 @@ namespace TimecheckDataProcess
                                         }
                                         else
                                         {
-                                            dtTemp = System.DateTime.Parse(strtWorkedHrs);
-                                            tsWorkedTime = dtTemp.TimeOfDay;
+                                            tsWorkedTime = tsActualHrsWork;
                                             tsShiftWorkTime = shiftEndingDateTime.TimeOfDay;
 
                                             if (tsWorkedTime > tsShiftWorkTime)
@@ -1306,6 +1303,9 @@ namespace TimecheckDataProcess
                                     }
                                     else
                                     {
+                                        GetOvertimeDetails(dtFirstInDate, dtLastOutDate, gintCompanyId, tsShiftAfterTime.TotalMinutes, dblWorkingOverTime, inIsOTRoundOff, inShiftSettingsId, "", intShiftID, dtmShTotalWorkingHrs);
+                                        strNormOT = strNormalOT;
+                                        dblNormOT = NormalOTmins;
                                         strOTTime = ConvertMinutesToHoursMins(dblNormOT);
                                         dblExtraMins = dblNormOT;
                                     }
@@ -1317,8 +1317,7 @@ namespace TimecheckDataProcess
                                 dblNormOT = 0;
                                 if (intShiftID != -1)
                                 {
-                                    dtTemp = System.DateTime.Parse(strtWorkedHrs);
-                                    tsWorkedTime = dtTemp.TimeOfDay;
+                                    tsWorkedTime = tsActualHrsWork;
                                     tsShiftWorkTime = shiftEndingDateTime.TimeOfDay;
                                     if (tsWorkedTime > tsShiftWorkTime)
                                     {
@@ -1330,8 +1329,7 @@ namespace TimecheckDataProcess
                                 }
                                 else
                                 {
-                                    dtTemp = System.DateTime.Parse(strtWorkedHrs);
-                                    tsWorkedTime = dtTemp.TimeOfDay;
+                                    tsWorkedTime = tsActualHrsWork;
                                     tsExtraHrs = tsWorkedTime - tsShiftWorkTime;
                                     strOTTime = GetTotalHours(tsExtraHrs);
                                     HourlyAddGap = Convert.ToDouble(tsExtraHrs.TotalMinutes);
@@ -1341,8 +1339,7 @@ namespace TimecheckDataProcess
                         }
                         else
                         {
-                            dtTemp = System.DateTime.Parse(strtWorkedHrs);
-                            tsWorkedTime = dtTemp.TimeOfDay;
+                            tsWorkedTime = tsActualHrsWork;
                             tsExtraHrs = tsWorkedTime;
                             strOTTime = GetTotalHours(tsExtraHrs);
                             HourlyAddGap = Convert.ToDouble(tsExtraHrs.TotalMinutes);

@@ -120,7 +120,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
 
                             if (strLeaveStatus != string.Empty && strLeaveStatus == "Leave")
                             {
-                                if (int.Parse(Convert.ToString(dtbLeave.Rows[i]["LeaveType_id"])) > 0)
+                                if (dtbLeave.Rows[i]["LeaveType_id"] != DBNull.Value && int.Parse(Convert.ToString(dtbLeave.Rows[i]["LeaveType_id"])) > 0)
                                 {
                                     strLeaveTypeCode = GetLeaveType(int.Parse(Convert.ToString(dtbLeave.Rows[i]["LeaveType_id"])));
 
@@ -681,10 +681,6 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                                                 datTemp = datTemp.AddDays(1);
                                                                 strtemptime = datTemp.ToString();
 
-                                                                datTemp = DateTime.Parse(strCmpDate);
-                                                                datTemp = datTemp.AddDays(1);
-                                                                strCmpDate = datTemp.ToString("yyyy-MM-dd");
-
                                                             }
                                                             else
                                                             {
@@ -1133,8 +1129,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
 
                         double dblExtraMins = 0;
 
-                        datTemp = DateTime.Parse(strWrkHrs);
-                        WrkHrs = datTemp.TimeOfDay;
+                        WrkHrs = TimeSpan.FromMinutes(ConvertHoursMinsToMinutes(strWrkHrs));
 
 
                         if (intShiftSettingId != -1 && strStatus != "Y")
@@ -1507,7 +1502,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
 
                             if (intShiftSettingId > 0)
                             {
-                                strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",WorkHrs = '" + datShiftWorkingHours.ToString("hh:mm") + "'";
+                                strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",WorkHrs = '" + datShiftWorkingHours.ToString("HH:mm") + "'";
                                 if (strShiftstartTime != "")
                                 {
                                     strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",Shift_StartTime = '" + DateTime.Parse(strShiftstartTime).ToString("hh:mm tt") + "'";

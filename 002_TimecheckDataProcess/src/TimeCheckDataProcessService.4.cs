@@ -133,7 +133,7 @@ namespace TimecheckDataProcess
             int intDays = 0;
             if (ArrHr.Length > 1)
             {
-                intDays = Convert.ToInt32(ArrHr[0]);
+                intDays = tsDayHoursMins.Days;
                 intDays = intDays * 24;
             }
 
@@ -339,7 +339,7 @@ namespace TimecheckDataProcess
             {
                 WriteErrorToEventLog("DataProcess", "Proc.Name:Proc_Ta_GettingOTRoundOffValuesForService(" + inShiftSettingId + "," + inOvertimeMins + "," + inIsOTRoundOff + "); Error : " + ex.ToString());
             }
-            return (Convert.ToDouble(dtData.Rows[0]["RoundedOff"]));
+            return (dtData.Rows.Count > 0 ? Convert.ToDouble(dtData.Rows[0]["RoundedOff"]) : inOvertimeMins);
         }
 
         public bool AllowFlexibleHours(int inFlexibleFlag, string IsEmployeewiseFlexiHours)
@@ -589,6 +589,7 @@ namespace TimecheckDataProcess
             }
             catch (Exception ex)
             {
+                gstrCompanyId = "0";
                 WriteErrorToEventLog("DataProcess", "Function : GetLevelId(Proc.Name : Proc_Ta_GetLevelIdForService(" + inClk_EmpId + "," + inClk_Date + "); Error : " + ex.ToString());
             }
             return (gstrCompanyId);
@@ -611,6 +612,10 @@ namespace TimecheckDataProcess
                 if (dtData.Rows.Count > 0)
                 {
                     gintCompanyId = int.Parse(Convert.ToString(dtData.Rows[0]["Id"]));
+                }
+                else
+                {
+                    gintCompanyId = 0;
                 }
             }
             catch(Exception ex)

@@ -604,15 +604,15 @@ namespace TimecheckDataProcess
                 // previous call.
                 if (dt.Rows.Count > 0)
                 {
-                    if (dt.Rows[0]["Normal"] != null)
+                    if (dt.Rows[0]["Normal"] != DBNull.Value)
                     {
                         NormalOTmins = Convert.ToDouble(dt.Rows[0]["Normal"]);
                     }
-                    if (dt.Rows[0]["Special1"] != null)
+                    if (dt.Rows[0]["Special1"] != DBNull.Value)
                     {
                         Spec_OTmins1 = Convert.ToDouble(dt.Rows[0]["Special1"]);
                     }
-                    if (dt.Rows[0]["Special2"] != null)
+                    if (dt.Rows[0]["Special2"] != DBNull.Value)
                     {
                         Spec_OTmins2 = Convert.ToDouble(dt.Rows[0]["Special2"]);
                     }

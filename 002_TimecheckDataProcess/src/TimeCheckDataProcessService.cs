@@ -12,6 +12,7 @@ namespace TimecheckDataProcess
     public partial class TimeCheckDataProcessService : ServiceBase
     {
         public System.Timers.Timer timer;
+        bool blnStopped;
         DataFunction objDatafunction = new DataFunction();
         string gstrCompanyId;
         int gintCompanyId;
@@ -91,11 +92,13 @@ namespace TimecheckDataProcess
 
         protected override void OnStart(string[] args)
         {
+            blnStopped = false;
             timer.Start();
         }
 
         protected override void OnStop()
         {
+            blnStopped = true;
             timer.Stop();
         }
 
@@ -122,7 +125,7 @@ namespace TimecheckDataProcess
             {
                 // Stopping the timer here and restarting it in the finally block keeps runs from
                 // overlapping. The next run then starts three minutes after this one ends, even
-                // when this one fails.
+                // when this one fails, unless the service was stopped meanwhile.
                 timer.Stop();
 
                 // Row values such as Date and InTime are turned into strings with this thread's
@@ -155,7 +158,8 @@ namespace TimecheckDataProcess
             }
             finally
             {
-                timer.Start();
+                if (!blnStopped)
+                    timer.Start();
             }
         }
 

@@ -118,6 +118,32 @@ namespace Timecheck.Tests
         }
 
         [Fact]
+        public void OvertimeWithoutDefinedWorkHoursIsTheTimeBeforeAndAfterTheShift()
+        {
+            Seed.Punch("E1", day.AddHours(8).AddMinutes(30), day.AddHours(20).AddMinutes(30));
+
+            Db.RunPass();
+
+            DataRow row = Seed.Row("E1", day);
+            Assert.Equal(new[] { "03:00", "03:00" }, new[] { Text(row, "NormOT"), Text(row, "HrsExtra") });
+            Assert.Equal(180, Number(row, "OtMins"));
+        }
+
+        [Fact]
+        public void OvertimeEligibleDayIsProcessedWhenTheCompanyHasNoSettingsRow()
+        {
+            Db.RunPass();
+            Db.Exec("DELETE FROM TA_Tbl_BasicShiftSettings");
+            Seed.Punch("E1", day.AddHours(9), day.AddHours(20));
+            Db.Exec("UPDATE TA_Tbl_ProcessedData SET ProcessFlag = 0 WHERE Date = ?", day);
+
+            Db.RunPass();
+
+            DataRow row = Seed.Row("E1", day);
+            Assert.Equal(new[] { "Present", "1", "0", "00:00" }, new[] { Text(row, "Attendance"), Text(row, "ProcessFlag"), Text(row, "IsErrored"), Text(row, "NormOT") });
+        }
+
+        [Fact]
         public void S8_BonusLeaveIsCreditedForAWorkedWeeklyOffAndResetWhenTheDayIsNoLongerWorked()
         {
             Db.Exec("UPDATE TA_Tbl_Employees SET CompOff_Eligible = 1 WHERE Employee_Id = ?", employee);
@@ -221,6 +247,25 @@ namespace Timecheck.Tests
 
             DataRow row = Seed.Row("E1", day);
             Assert.Equal(new[] { "Present", "Present" }, new[] { Text(row, "FNAttendanceCode"), Text(row, "ANAttendanceCode") });
+            Assert.Equal(0, Number(row, "EarlyOutMins"));
+        }
+
+        [Fact]
+        public void TemporaryWeekdayClosesANightShiftOnTheMorningAfter()
+        {
+            int night = Seed.NightShift(company);
+            Db.Exec("UPDATE TA_Tbl_EmployeeShifts SET ShiftId = ?", night);
+            Seed.AssignShift(Seed.Employee("E2", company), night, Seed.Today.AddDays(-30));
+            Db.Exec("UPDATE TA_Tbl_Employees SET OT_Eligible = 1");
+            Seed.TemporaryWeekday(day, "04:00 AM", night, company);
+            Seed.Punch("E1", day.AddHours(22), day.AddHours(27));
+            Seed.Punch("E2", day.AddHours(22), day.AddHours(31));
+
+            Db.RunPass();
+
+            Assert.Equal(60, Number(Seed.Row("E1", day), "EarlyOutMins"));
+            DataRow row = Seed.Row("E2", day);
+            Assert.Equal(new[] { "Present", "03:00" }, new[] { Text(row, "ANAttendanceCode"), Text(row, "NormOT") });
             Assert.Equal(0, Number(row, "EarlyOutMins"));
         }
     }

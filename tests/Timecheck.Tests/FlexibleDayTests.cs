@@ -86,5 +86,32 @@ namespace Timecheck.Tests
 
             Assert.Equal(new[] { "LOP", "LOP", "LOP" }, Attendance("F2", day));
         }
+
+        [Fact]
+        public void TemporaryWeekdayClosesANightShiftOnTheMorningAfter()
+        {
+            Db.Exec("UPDATE TA_Tbl_BasicShiftSettings SET EarlyExit = 1 WHERE CompanyId = ?", company);
+            int night = Seed.NightShift(company);
+            Db.Exec("UPDATE TA_Tbl_EmployeeShifts SET ShiftId = ?", night);
+            Seed.TemporaryWeekday(day, "04:00 AM", night, company);
+            Seed.Punch("F1", day.AddHours(22), day.AddHours(28).AddMinutes(30));
+
+            Db.RunPass();
+
+            DataRow row = Seed.Row("F1", day);
+            Assert.Equal(new[] { "05:30", "01:00" }, new[] { Convert.ToString(row["WorkHrs"]), Convert.ToString(row["HrsExtra"]) });
+            Assert.Equal(0, Convert.ToDouble(row["EarlyOutMins"]));
+        }
+
+        [Fact]
+        public void DayWithoutAnOutPunchKeepsShiftHoursOfThirteenOrMore()
+        {
+            Db.Exec("UPDATE TA_Tbl_Shifts SET Shift_StartTime = '07:00 AM', Shift_EndTime = '09:00 PM', Shift_TotalWorkingHours = '13:00' WHERE ShiftId = ?", shift);
+            Db.Exec("INSERT INTO TA_Tbl_ClockDetails (Clk_EmpId, Clk_Date, Clk_InDate, Clk_InPunchType) VALUES ('F1', ?, ?, 'In')", day, day.AddHours(7));
+
+            Db.RunPass();
+
+            Assert.Equal("13:00", Convert.ToString(Seed.Row("F1", day)["WorkHrs"]));
+        }
     }
 }

@@ -34,6 +34,21 @@ namespace Timecheck.Tests
                 + "VALUES (?, 'General', '09:00 AM', '06:00 PM', '01:00 PM', '02:00 PM', '01:00 PM', '02:00 PM', '08:00', '04:00', '04:00', '00:10')", companyId);
         }
 
+        /// <summary>10:00 PM to 06:00 AM, halves split by a break 02:00 AM to 02:30 AM, 7:30 working hours.</summary>
+        public static int NightShift(int companyId)
+        {
+            return Db.Insert("INSERT INTO TA_Tbl_Shifts (CompanyId, Shift_Name, Shift_StartTime, Shift_EndTime, Shift_FirstHalf_EndTime, Shift_SecondHalf_StartTime, "
+                + "Shift_BreakStartTime2, Shift_BreakEndTime2, Shift_TotalWorkingHours, Shift_FirstHalfWorkingHours, Shift_SecondHalfWorkingHours) "
+                + "VALUES (?, 'Night', '10:00 PM', '06:00 AM', '02:00 AM', '02:30 AM', '02:00 AM', '02:30 AM', '07:30', '04:00', '03:30')", companyId);
+        }
+
+        /// <summary>The shift closes at closingTime on date for the employees of the level.</summary>
+        public static void TemporaryWeekday(DateTime date, string closingTime, int shiftId, int levelId)
+        {
+            int weekday = Db.Insert("INSERT INTO TA_Tbl_TemWeekday (TempWeekday_FromDate, TempWeekday_ToDate, ClosingTime, ShiftId) VALUES (?, ?, ?, ?)", date, date, closingTime, shiftId.ToString());
+            Db.Exec("INSERT INTO Ta_Tbl_Temporary_WeeklyOff_Levels (TempWeekday_Id, LevelId) VALUES (?, ?)", weekday, levelId);
+        }
+
         public static void AssignShift(int employeeId, int shiftId, DateTime from)
         {
             Db.Exec("INSERT INTO TA_Tbl_EmployeeShifts (Employee_Id, ShiftId, From_Date) VALUES (?, ?, ?)", employeeId, shiftId, from);
