@@ -239,8 +239,7 @@ namespace Timecheck.Tests
         [Fact]
         public void TemporaryWeekdayClosesTheShiftEarly()
         {
-            int weekday = Db.Insert("INSERT INTO TA_Tbl_TemWeekday (TempWeekday_FromDate, TempWeekday_ToDate, ClosingTime, ShiftId) VALUES (?, ?, '01:00 PM', ?)", day, day, shift.ToString());
-            Db.Exec("INSERT INTO Ta_Tbl_Temporary_WeeklyOff_Levels (TempWeekday_Id, LevelId) VALUES (?, ?)", weekday, company);
+            Seed.TemporaryWeekday(day, "01:00 PM", shift, company);
             Seed.Punch("E1", day.AddHours(9), day.AddHours(13));
 
             Db.RunPass();
