@@ -3,7 +3,7 @@
 # the tests under Mono. The tests' event log goes to .eventlog-test at the checkout's root.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
-"$here/002_TimecheckDataProcess/Database/start-db.sh" --fresh timecheck_test
+"$here/TimecheckDataProcess/Database/start-db.sh" --fresh timecheck_test
 dotnet build "$here/tests/Timecheck.Tests/Timecheck.Tests.csproj" -nologo -v q
 rm -rf "$here/.eventlog-test"
 export MONO_EVENTLOG_TYPE=local:$here/.eventlog-test

@@ -15,18 +15,18 @@ namespace Timecheck.Tests
     {
         const string PageUrl = "http://127.0.0.1:8080/Default.aspx";
 
-        static string WebPart()
+        static string WebSiteFolder()
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "001_part"))) dir = dir.Parent;
-            return Path.Combine(dir.FullName, "001_part");
+            while (!Directory.Exists(Path.Combine(dir.FullName, "WebSite"))) dir = dir.Parent;
+            return Path.Combine(dir.FullName, "WebSite");
         }
 
         static string GetPage()
         {
             try { using (WebClient c = new WebClient { Encoding = Encoding.UTF8 }) return c.DownloadString(PageUrl); }
             catch (WebException) { }
-            using (Process p = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(WebPart(), "start-site.sh") + "\"") { UseShellExecute = false }))
+            using (Process p = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(WebSiteFolder(), "start-site.sh") + "\"") { UseShellExecute = false }))
                 p.WaitForExit(60000);
             for (int i = 0; ; i++)
             {
@@ -46,7 +46,7 @@ namespace Timecheck.Tests
         [Fact]
         public void W2_FooterShowsCopyRightInfoFromWebConfig()
         {
-            string expected = XDocument.Load(Path.Combine(WebPart(), "src", "web.config"))
+            string expected = XDocument.Load(Path.Combine(WebSiteFolder(), "src", "web.config"))
                 .Descendants("add").First(a => (string)a.Attribute("key") == "Footer_CopyRightInfo")
                 .Attribute("value").Value;
             Assert.Contains(">" + expected + "</span>", GetPage());
