@@ -328,10 +328,10 @@ namespace TimecheckDataProcess
             try
             {
 
-                OleDbParameter inShiftSettingIdetter = new OleDbParameter("@inShiftSettingId", inShiftSettingId);
-                OleDbParameter inOvertimeMinsetter = new OleDbParameter("@inOvertimeMins", inOvertimeMins);
-                OleDbParameter inIsOTRoundOffetter = new OleDbParameter("@inIsOTRoundOff", inIsOTRoundOff);
-                OleDbParameter[] objSelParam1 = { inShiftSettingIdetter, inOvertimeMinsetter, inIsOTRoundOffetter };
+                OleDbParameter parinShiftSettingId = new OleDbParameter("@inShiftSettingId", inShiftSettingId);
+                OleDbParameter parinOvertimeMins = new OleDbParameter("@inOvertimeMins", inOvertimeMins);
+                OleDbParameter parinIsOTRoundOff = new OleDbParameter("@inIsOTRoundOff", inIsOTRoundOff);
+                OleDbParameter[] objSelParam1 = { parinShiftSettingId, parinOvertimeMins, parinIsOTRoundOff };
 
                 dtData = objDatafunction.SelectDatas(objSelParam1, "Proc_Ta_GettingOTRoundOffValuesForService");
             }
@@ -370,9 +370,9 @@ namespace TimecheckDataProcess
             double minWorked = 0;
             try
             {
-                OleDbParameter inSwipeCardNoter = new OleDbParameter("@inSwipeCardNo", inSwipeCardNo);
-                OleDbParameter Dateter = new OleDbParameter("@Date", Date);
-                OleDbParameter[] objSelParam2 = { inSwipeCardNoter, Dateter };
+                OleDbParameter parinSwipeCardNo = new OleDbParameter("@inSwipeCardNo", inSwipeCardNo);
+                OleDbParameter parDate = new OleDbParameter("@Date", Date);
+                OleDbParameter[] objSelParam2 = { parinSwipeCardNo, parDate };
                 dtData = objDatafunction.SelectDatas(objSelParam2, "Proc_TA_CalculatePhysicalWorkHoursForService");
                 if (dtData.Rows.Count > 0)
                 {
@@ -556,9 +556,9 @@ namespace TimecheckDataProcess
             string strUpdateQry = string.Empty;
             try
             {
-                OleDbParameter Employee_Code_Idetter = new OleDbParameter("@Employee_Code_Id", Employee_Code_Id);
-                OleDbParameter dtmDateetter = new OleDbParameter("@dtmDate", dtmDate);
-                OleDbParameter[] objSelParam2 = { Employee_Code_Idetter, dtmDateetter };
+                OleDbParameter parEmployee_Code_Id = new OleDbParameter("@Employee_Code_Id", Employee_Code_Id);
+                OleDbParameter pardtmDate = new OleDbParameter("@dtmDate", dtmDate);
+                OleDbParameter[] objSelParam2 = { parEmployee_Code_Id, pardtmDate };
 
                 objDatafunction.SP_Execute(objSelParam2, "Proc_Ta_ResetBonusLeaveForService");
             }
@@ -573,9 +573,9 @@ namespace TimecheckDataProcess
             try
             {
                 DataTable dtData = new DataTable();
-                OleDbParameter inClk_EmpIdetter = new OleDbParameter("@inClk_EmpId", inClk_EmpId);
-                OleDbParameter inClk_Dateter = new OleDbParameter("@inClk_Date", inClk_Date);
-                OleDbParameter[] objSelParam1 = { inClk_EmpIdetter , inClk_Dateter };
+                OleDbParameter parinClk_EmpId = new OleDbParameter("@inClk_EmpId", inClk_EmpId);
+                OleDbParameter parinClk_Date = new OleDbParameter("@inClk_Date", inClk_Date);
+                OleDbParameter[] objSelParam1 = { parinClk_EmpId , parinClk_Date };
 
                 dtData = objDatafunction.SelectDatas(objSelParam1,"Proc_Ta_GetLevelIdForService");
                 if (dtData.Rows.Count != 0)
@@ -606,8 +606,8 @@ namespace TimecheckDataProcess
             {
                 DataTable dtData = new DataTable();
 
-                OleDbParameter LevelIdetter = new OleDbParameter("@LevelId", LevelId);
-                OleDbParameter[] objSelParam = { LevelIdetter };
+                OleDbParameter parLevelId = new OleDbParameter("@LevelId", LevelId);
+                OleDbParameter[] objSelParam = { parLevelId };
                 dtData = objDatafunction.SelectDatas(objSelParam, "Proc_Ta_GetCompanyIdForService");
                 if (dtData.Rows.Count > 0)
                 {
@@ -718,8 +718,8 @@ namespace TimecheckDataProcess
             {
                 DataTable dtData = new DataTable();
 
-                OleDbParameter inLeaveTypeIdetter = new OleDbParameter("@inLeaveTypeId", inLeaveTypeId);
-                OleDbParameter[] objSelParam = { inLeaveTypeIdetter };
+                OleDbParameter parinLeaveTypeId = new OleDbParameter("@inLeaveTypeId", inLeaveTypeId);
+                OleDbParameter[] objSelParam = { parinLeaveTypeId };
                 dtData = objDatafunction.SelectDatas(objSelParam, "Proc_Ta_GetLeaveTypeForservice");
 
                 if (dtData.Rows.Count > 0)
@@ -744,8 +744,8 @@ namespace TimecheckDataProcess
             {
                 DataTable dtData = new DataTable();
 
-                OleDbParameter dtmDateetter = new OleDbParameter("@dtmDate", dtmDate);
-                OleDbParameter[] objSelParam = { dtmDateetter};
+                OleDbParameter pardtmDate = new OleDbParameter("@dtmDate", dtmDate);
+                OleDbParameter[] objSelParam = { pardtmDate};
                 dtData = objDatafunction.SelectDatas(objSelParam, "Proc_Ta_GetYearSettingIdForService");
                 if (dtData.Rows.Count > 0)
                 {

@@ -168,7 +168,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                 string dtEarlyOutHrs = "00:00";
                 string strInTime = string.Empty;
                 string strOutTime = string.Empty;
-                string dtecLateHrs = "00:00";
+                string strLateExitHrs = "00:00";
                 double dblTotDay = 1;
                 double lateinMins = 0;
                 double EarlyOutMins = 0;
@@ -250,8 +250,8 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                     string shiftBreakEndTime3 = "00:00";
 
                     double ShiftOT24Hr = 0;
-                    double shiftOt = 0;
-                    double shiftOTLate = 0;
+                    double shiftWeekOffOT = 0;
+                    double shiftHolidayOT = 0;
                     double MissingMins = 0;
                     bool booShiftType = false;
 
@@ -386,16 +386,16 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                         string strtemptime = string.Empty;
                         DateTime dtmShiftStartTime = default(DateTime);
                         DateTime dtmShiftEndTime = default(DateTime);
-                        string dttime = null;
-                        string endttime = null;
+                        string strShStartAM = null;
+                        string strShEndAM = null;
 
                         dtmShiftStartTime = DateTime.Parse(strCmpDate + " " + shiftStartTime);
                         dtmShiftEndTime = DateTime.Parse(strCmpDate + " " + shiftEndTime);
 
-                        dttime = dtmShiftStartTime.ToString("hh:mm:ss tt");
-                        endttime = dtmShiftEndTime.ToString("hh:mm:ss tt");
+                        strShStartAM = dtmShiftStartTime.ToString("hh:mm:ss tt");
+                        strShEndAM = dtmShiftEndTime.ToString("hh:mm:ss tt");
 
-                        if (dttime.Substring(9, 2) == "PM" && endttime.Substring(9, 2) == "AM")
+                        if (strShStartAM.Substring(9, 2) == "PM" && strShEndAM.Substring(9, 2) == "AM")
                         {
                             booNightShift = true;
                             dtmShiftEndTime = dtmShiftEndTime.AddDays(1);
@@ -405,8 +405,8 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                             dtmShiftEndTime = dtmShiftEndTime.AddDays(1);
                         }
 
-                        shiftOt = inShftWeekOffOverTime;
-                        shiftOTLate = inShftHolyOverTime;
+                        shiftWeekOffOT = inShftWeekOffOverTime;
+                        shiftHolidayOT = inShftHolyOverTime;
 
                         totalWorkingMinutes = CalculatePhysicalWorkHours(inEmployee_Code_Id, strCmpDate);
 
@@ -428,12 +428,12 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                             {
                                 if (intShiftSettingId == -1 && inHolidayOnWeeklyOff == "WeeklyOff")
                                 {
-                                    shiftOTLate = shiftOt;
+                                    shiftHolidayOT = shiftWeekOffOT;
                                 }
 
-                                if (shiftOTLate != 0)
+                                if (shiftHolidayOT != 0)
                                 {
-                                    douHourOT = totalWorkingMinutes * shiftOTLate;
+                                    douHourOT = totalWorkingMinutes * shiftHolidayOT;
                                 }
                                 else
                                 {
@@ -471,9 +471,9 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                     }
                                     if (inOT_Eligible == "True" || InCompoffEligible == "True")
                                     {
-                                        if (shiftOt != 0)
+                                        if (shiftWeekOffOT != 0)
                                         {
-                                            dblHoursOT = totalWorkingMinutes * shiftOt;
+                                            dblHoursOT = totalWorkingMinutes * shiftWeekOffOT;
                                         }
                                         else
                                         {
@@ -620,7 +620,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                             }
                                         }
                                         DataTable dtbTempWeekDay = new DataTable();
-                                        string strBreakEndTime = string.Empty;
+                                        string strClosingTime = string.Empty;
                                         try
                                         {
                                             string strShiftQuery = string.Empty;
@@ -648,13 +648,13 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                                 for (int tempshift = 0; tempshift < dtbTempWeekDay.Rows.Count; tempshift++)
                                                 {
 
-                                                    string[] strTestshiftID = Convert.ToString(dtbTempWeekDay.Rows[tempshift]["ShiftId"]).Split(',');
+                                                    string[] strShiftIDs = Convert.ToString(dtbTempWeekDay.Rows[tempshift]["ShiftId"]).Split(',');
                                                     bool blnShiftMatch = false;
-                                                    for (int j = 0; j < strTestshiftID.Length; j++)
+                                                    for (int j = 0; j < strShiftIDs.Length; j++)
                                                     {
                                                         DateTime Temp = DateTime.Parse(strCmpDate + " " + strFirsthalfend);
 
-                                                        if (dtbTempWeekDay.Rows[tempshift]["ClosingTime"] != System.DBNull.Value && dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString() != string.Empty && Convert.ToString(strTestshiftID[j]) == Convert.ToString(intShiftSettingId))
+                                                        if (dtbTempWeekDay.Rows[tempshift]["ClosingTime"] != System.DBNull.Value && dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString() != string.Empty && Convert.ToString(strShiftIDs[j]) == Convert.ToString(intShiftSettingId))
                                                         {
                                                             blnShiftMatch = true;
                                                             break;
@@ -664,19 +664,19 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
 
                                                     if (blnShiftMatch)
                                                     {
-                                                        DateTime LocTemp = DateTime.Parse(strCmpDate + " " + strFirsthalfend);
+                                                        DateTime dtmClosingFirstHalfDateTime = DateTime.Parse(strCmpDate + " " + strFirsthalfend);
 
 
                                                         if (dtbTempWeekDay.Rows[tempshift]["ClosingTime"] != System.DBNull.Value && dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString() != string.Empty)
                                                         {
                                                             datTemp = DateTime.Parse(dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString());
 
-                                                            strBreakEndTime = datTemp.ToShortTimeString();
+                                                            strClosingTime = datTemp.ToShortTimeString();
 
                                                             //For night shift condition
-                                                            if (booNightShift && strBreakEndTime.Contains("AM"))
+                                                            if (booNightShift && strClosingTime.Contains("AM"))
                                                             {
-                                                                strtemptime = strCmpDate + " " + strBreakEndTime;
+                                                                strtemptime = strCmpDate + " " + strClosingTime;
                                                                 datTemp = DateTime.Parse(strtemptime);
                                                                 datTemp = datTemp.AddDays(1);
                                                                 strtemptime = datTemp.ToString();
@@ -684,25 +684,25 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                                             }
                                                             else
                                                             {
-                                                                strtemptime = strCmpDate + " " + strBreakEndTime;
+                                                                strtemptime = strCmpDate + " " + strClosingTime;
 
                                                             }
 
                                                             if (!((dtmShiftStartTime <= DateTime.Parse(strtemptime)) && (dtmShiftEndTime >= DateTime.Parse(strtemptime))))
                                                             {
-                                                                strBreakEndTime = string.Empty;
+                                                                strClosingTime = string.Empty;
                                                             }
 
                                                             if (strFirsthalfend.Contains("AM"))
                                                             {
-                                                                LocTemp = LocTemp.AddDays(1);
+                                                                dtmClosingFirstHalfDateTime = dtmClosingFirstHalfDateTime.AddDays(1);
                                                             }
 
 
 
                                                         }
 
-                                                        if (DateTime.Parse(dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString()) <= DateTime.Parse(strFirsthalfend) || DateTime.Parse(strtemptime) <= LocTemp)
+                                                        if (DateTime.Parse(dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString()) <= DateTime.Parse(strFirsthalfend) || DateTime.Parse(strtemptime) <= dtmClosingFirstHalfDateTime)
                                                         {
                                                             strLeaveandAbsentForOutTime = "Present";
                                                         }
@@ -722,9 +722,9 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                         }
                                         if (tmpLeaveSecondShift == string.Empty)
                                         {
-                                            if (strBreakEndTime != string.Empty)
+                                            if (strClosingTime != string.Empty)
                                             {
-                                                tmpLeaveSecondShift = strBreakEndTime;
+                                                tmpLeaveSecondShift = strClosingTime;
 
                                                 if (DateTime.Parse(strtemptime) <= DateTime.Parse(strCmpDate + " " + strFirsthalfend))
                                                 {
@@ -743,7 +743,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                                 {
 
                                                    
-                                                    DateTime datInTempTime = Convert.ToDateTime(endttime);
+                                                    DateTime datInTempTime = Convert.ToDateTime(strShEndAM);
                                                     DateTime datTempTotalbreakTime = Convert.ToDateTime(tmpLeaveSecondShift);
 
                                                     TimeSpan tempTimeSpan = datInTempTime.Subtract(datTempTotalbreakTime);
@@ -751,7 +751,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                                     TimeSpan TotalWorkingHours = datShiftWorkingHours.Subtract(tempTime);
                                                     dteTotalShiftWorkinghrs = GetTotalHours(TotalWorkingHours);
                                                     blnbreakdatachange = true;
-                                                    datShiftWorkingHours = datShiftWorkingHours - Convert.ToDateTime(endttime).Subtract(Convert.ToDateTime(tmpLeaveSecondShift));
+                                                    datShiftWorkingHours = datShiftWorkingHours - Convert.ToDateTime(strShEndAM).Subtract(Convert.ToDateTime(tmpLeaveSecondShift));
 
                                                 }
 
@@ -883,7 +883,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
 
                                                 dLateTime = tsLateOut.TotalMinutes;
                                                 LateExitMins = double.Parse(dLateTime.ToString());
-                                                dtecLateHrs = GetTotalHours(tsLateOut);
+                                                strLateExitHrs = GetTotalHours(tsLateOut);
                                             }
                                         }
 
@@ -1066,28 +1066,28 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                         {
                                             if (ShiftOT24Hr != 0)
                                             {
-                                                double douTemporaryOT = 0;
-                                                string strTemporayOT = "N";
+                                                double douMaxOT = 0;
+                                                string strOTApplicable = "N";
 
 
-                                                double Currenttime = dtminShiftOT.TotalMinutes;
+                                                double douMinOT = dtminShiftOT.TotalMinutes;
 
-                                                douTemporaryOT = dtmaxShiftOT.TotalMinutes;
+                                                douMaxOT = dtmaxShiftOT.TotalMinutes;
 
-                                                if ((Currenttime <= freeExtra) && (freeExtra <= douTemporaryOT))
+                                                if ((douMinOT <= freeExtra) && (freeExtra <= douMaxOT))
                                                 {
-                                                    strTemporayOT = "Y";
+                                                    strOTApplicable = "Y";
                                                 }
                                                 else
                                                 {
 
-                                                    if (freeExtra >= douTemporaryOT)
+                                                    if (freeExtra >= douMaxOT)
                                                     {
-                                                        freeExtra = douTemporaryOT;
-                                                        strTemporayOT = "Y";
+                                                        freeExtra = douMaxOT;
+                                                        strOTApplicable = "Y";
                                                     }
                                                 }
-                                                if (strTemporayOT == "Y")
+                                                if (strOTApplicable == "Y")
                                                 {
                                                     if (ShiftOT24Hr != 0)
                                                         freeExtra *= ShiftOT24Hr;
@@ -1124,8 +1124,8 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
 
 
                         TimeSpan WrkHrs = new TimeSpan();
-                        TimeSpan Shift = new TimeSpan();
-                        TimeSpan status = new TimeSpan();
+                        TimeSpan tsShiftWorkTime = new TimeSpan();
+                        TimeSpan tsExtraHrs = new TimeSpan();
 
                         double dblExtraMins = 0;
 
@@ -1134,19 +1134,19 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
 
                         if (intShiftSettingId != -1 && strStatus != "Y")
                         {
-                            Shift = datShiftWorkingHours.TimeOfDay;
+                            tsShiftWorkTime = datShiftWorkingHours.TimeOfDay;
 
-                            if (WrkHrs > Shift)
+                            if (WrkHrs > tsShiftWorkTime)
                             {
-                                status = WrkHrs - Shift;
-                                strTotalHrsExtra = GetTotalHours(status);
+                                tsExtraHrs = WrkHrs - tsShiftWorkTime;
+                                strTotalHrsExtra = GetTotalHours(tsExtraHrs);
                                 dblExtraMins = ConvertHoursMinsToMinutes(strTotalHrsExtra);
                             }
                         }
                         else
                         {
-                            status = WrkHrs;
-                            strTotalHrsExtra = GetTotalHours(status);
+                            tsExtraHrs = WrkHrs;
+                            strTotalHrsExtra = GetTotalHours(tsExtraHrs);
                             dblExtraMins = ConvertHoursMinsToMinutes(strTotalHrsExtra);
                         }
 
@@ -1158,7 +1158,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                         {
                             ResetBonusLeave(inEmployee_Code_Id, datInDate);
                         }
-                        string updateOTStatus = string.Empty;
+                        string strOverTimeStatusQry = string.Empty;
                         try
                         {
                             string strSql = "UPDATE TA_Tbl_ProcessedData SET InTime = '" + strInTime + "',OutTime = '" + strOutTime
@@ -1184,13 +1184,13 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                             strSql = strSql + " Inpunch='" + strInPunchType.Replace("'", "''") + "' , Outpunch='" + strOutPunchType.Replace("'", "''") + "',";
                             if (intShiftSettingId > 0)
                             {
-                                if (dttime != "")
+                                if (strShStartAM != "")
                                 {
-                                    strSql = strSql + "Shift_StartTime = '" + DateTime.Parse(dttime).ToString("hh:mm tt") + "',";
+                                    strSql = strSql + "Shift_StartTime = '" + DateTime.Parse(strShStartAM).ToString("hh:mm tt") + "',";
                                 }
-                                if (endttime != "")
+                                if (strShEndAM != "")
                                 {
-                                    strSql = strSql + "Shift_EndTime = '" + DateTime.Parse(endttime).ToString("hh:mm tt") + "',";
+                                    strSql = strSql + "Shift_EndTime = '" + DateTime.Parse(strShEndAM).ToString("hh:mm tt") + "',";
                                 }
                                 string tmpHrs = string.Empty;
                                 string tmpMins = string.Empty;
@@ -1211,13 +1211,13 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                             }
                             else
                             {
-                                if (dttime != "")
+                                if (strShStartAM != "")
                                 {
-                                    strSql = strSql + "Shift_StartTime = '" + DateTime.Parse(dttime).ToString("hh:mm tt") + "',";
+                                    strSql = strSql + "Shift_StartTime = '" + DateTime.Parse(strShStartAM).ToString("hh:mm tt") + "',";
                                 }
-                                if (endttime != "")
+                                if (strShEndAM != "")
                                 {
-                                    strSql = strSql + "Shift_EndTime = '" + DateTime.Parse(endttime).ToString("hh:mm tt") + "',";
+                                    strSql = strSql + "Shift_EndTime = '" + DateTime.Parse(strShEndAM).ToString("hh:mm tt") + "',";
                                 }
                                 strSql = strSql + "WorkHrs = NULL";
                             }
@@ -1227,9 +1227,9 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                             {
                                 if (inOT_Eligible == "True" && InCompoffEligible == "True")
                                 {
-                                    updateOTStatus = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
+                                    strOverTimeStatusQry = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
 
-                                    dtOverTimeStatus = objDatafunction.ExeQuery(updateOTStatus, "TA_Tbl_OverTimeStatus");
+                                    dtOverTimeStatus = objDatafunction.ExeQuery(strOverTimeStatusQry, "TA_Tbl_OverTimeStatus");
 
                                     if (dtOverTimeStatus.Rows.Count > 0)
                                     {
@@ -1248,8 +1248,8 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                             }
                             else if (inOT_Eligible == "True" && InCompoffEligible == "True")
                             {
-                                updateOTStatus = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
-                                dtOverTimeStatus = objDatafunction.ExeQuery(updateOTStatus, "TA_Tbl_OverTimeStatus");
+                                strOverTimeStatusQry = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
+                                dtOverTimeStatus = objDatafunction.ExeQuery(strOverTimeStatusQry, "TA_Tbl_OverTimeStatus");
 
                                 if (dtOverTimeStatus.Rows.Count > 0)
                                 {
@@ -1282,7 +1282,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                 strSql = strSql + ",LateExit = 0";
                             }
                              strSql = strSql + ",HrsLess = '" + strMissingHrs + "',HrsExtra = '" + strTotalHrsExtra + "',ExtraMins = " + (dblExtraMins > 0 ? dblExtraMins : 0).ToString() + ",OtMins = " + (dOtMins > 0 ? dOtMins : 0).ToString() + ",TotalDays = " + (dblTotDay > 0 ? dblTotDay : 0).ToString() + ",LeaveCode = '" + Fnleavecategory.Replace("'", "''") + "',ProcessFlag = 1 ";
-                                strSql = strSql + ",LateExitHours ='" + dtecLateHrs + "'";
+                                strSql = strSql + ",LateExitHours ='" + strLateExitHrs + "'";
                                 strSql = strSql + ",LateExitMins =" + (LateExitMins > 0 ? LateExitMins : 0).ToString();
                                 strSql = strSql + ",LessHoursInMins = '" + (MissingMins > 0 ? MissingMins : 0).ToString() + "'";
                             strSql = strSql + ",Level_Id='" + levelId.Replace("'", "''") + "'";
@@ -1526,7 +1526,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                             }
 
                             strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",HrsLess ='00:00'";
-                            strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",LateExitHours ='" + dtecLateHrs + "'";
+                            strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",LateExitHours ='" + strLateExitHrs + "'";
                             strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",LateExitMins =" + LateExitMins.ToString();
                             strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",LessHoursInMins = '" + MissingMins.ToString() + "'";
                             strUpdateSqlForPunchesIn = strUpdateSqlForPunchesIn + ",BreakHrs = '00:00'";

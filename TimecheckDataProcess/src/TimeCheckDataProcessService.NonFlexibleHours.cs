@@ -53,15 +53,15 @@ namespace TimecheckDataProcess
                 iPerWeekOff = CheckAdditionalWeekOff(dtmShTotalWorkingHrs, inEmployee_Code_Id);
                 /* Getting Shift Id for the Respective Employee*/
                 intShiftID = GetShiftId(inEmployee_Id, dtmShTotalWorkingHrs, inEmployee_Code_Id);
-                int intApResult = 0;
+                int intCheckHoliday = 0;
                 try
                 {
                     OleDbParameter prmDateParam = new OleDbParameter("@FromDate", dateString);
                     OleDbParameter prmHolidayType = new OleDbParameter("@HolidayType", "G");
                     OleDbParameter prmEmployeeAutoId = new OleDbParameter("@EmployeeAutoId", inEmployee_Id);
                     OleDbParameter[] prmarraySP = { prmDateParam, prmHolidayType, prmEmployeeAutoId };
-                    intApResult = int.Parse(objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_TA_CheckHolidayForService").ToString());
-                    if (intApResult != 0)
+                    intCheckHoliday = int.Parse(objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_TA_CheckHolidayForService").ToString());
+                    if (intCheckHoliday != 0)
                     {
                         anAttendance = "Holiday";
                         fnAttendance = "Holiday";
@@ -75,7 +75,7 @@ namespace TimecheckDataProcess
                 try
                 {
                     dtableShiftDetails = GettingShiftDetailsUsingShiftId(intShiftID);
-                    if (intShiftID != -1 && intApResult == 0 && iPerWeekOff == 0)
+                    if (intShiftID != -1 && intCheckHoliday == 0 && iPerWeekOff == 0)
                     {
                         if (dtableShiftDetails.Rows.Count > 0)
                         {
@@ -192,7 +192,7 @@ namespace TimecheckDataProcess
                 string resultOutPunch = string.Empty;
                 string strShiftFirstTm = string.Empty;
                 string strShiftSecndTm = string.Empty;
-                string blnIsLastOutDate = "N";
+                string strIsHoliday = "N";
 
                 DateTime dtFirstInDate = new DateTime();
                 DateTime dtLastOutDate = new DateTime();
@@ -349,9 +349,9 @@ namespace TimecheckDataProcess
                             dblWorkingOverTime = 1;
                         }
                     }
-                    if (intApResult != 0)
+                    if (intCheckHoliday != 0)
                     {
-                        blnIsLastOutDate = "Y";
+                        strIsHoliday = "Y";
                         anAttendance = "Holiday";
                         fnAttendance = "Holiday";
                     }
@@ -391,14 +391,14 @@ namespace TimecheckDataProcess
                         //for shifts like TY-B 5 to 5 straight shift condition
                         if (IsStraighShiftBool)
                         {
-                            if (blnIsLastOutDate != "Y")
+                            if (strIsHoliday != "Y")
                             {
-                                TimeSpan ts3 = TimeSpan.Parse(strMinPresentTime);
+                                TimeSpan tsMinPresentTime = TimeSpan.Parse(strMinPresentTime);
                                 if (resultInDate != "" && resultOutDate != string.Empty)
                                 {
                                     dtTemp = System.DateTime.Parse(resultOutDate);
                                     subTractionTime = dtTemp.Subtract(System.DateTime.Parse(resultInDate));
-                                    fnAttendance = anAttendance = subTractionTime.TotalMinutes >= ts3.TotalMinutes ? "Present" : "Absent";
+                                    fnAttendance = anAttendance = subTractionTime.TotalMinutes >= tsMinPresentTime.TotalMinutes ? "Present" : "Absent";
                                 }
                             }
 
@@ -546,7 +546,7 @@ namespace TimecheckDataProcess
                         {
                             if (ShiftTypeBool)
                             {
-                                if (blnIsLastOutDate != "Y")
+                                if (strIsHoliday != "Y")
                                 {
                                     dblPollBreakHours = CalculateTotalBreakHours(dateString, Shift12amBool, strBreakStrtTm, strBreakEndTm, "", "", strBreakStrtTm3, strBreakEndTm3);
                                     if (dblPollBreakHours > 0)
@@ -613,11 +613,11 @@ namespace TimecheckDataProcess
                         }
 
                         /* calculation of OT hours*/
-                        if (intApResult != 0)
+                        if (intCheckHoliday != 0)
                         {
                             anAttendance = "Holiday";
                             fnAttendance = "Holiday";
-                            blnIsLastOutDate = "Y";
+                            strIsHoliday = "Y";
 
                             if (inOT_Eligible == "True" || InCompoffEligible == "True")
                             {
@@ -779,7 +779,7 @@ namespace TimecheckDataProcess
                                 }
                             }
 
-                            if (blnIsLastOutDate != "Y" && strLeaveDay != "Full Day")
+                            if (strIsHoliday != "Y" && strLeaveDay != "Full Day")
                             {
                                 if (dtFirstInDate > dtLate)
                                 {
@@ -989,9 +989,9 @@ namespace TimecheckDataProcess
                                 bool blnClosingNextDay = false;
                                 if ((Shift12amBool || blnShiftMidNight) && strIndateTmSplit != string.Empty && strIndateTmSplit.Contains("AM") && dtmShStartDateTime <= System.DateTime.Parse(strIndateTmSplit) && dtmShEndDateTime >= System.DateTime.Parse(strIndateTmSplit))
                                 {
-                                    DateTime dtn = System.DateTime.Parse(dtmShEndDateTime.ToString("yyyy-MM-dd"));
+                                    DateTime dtmShEndDate = System.DateTime.Parse(dtmShEndDateTime.ToString("yyyy-MM-dd"));
                                     dtTemp = System.DateTime.Parse(strIndateTmSplit);
-                                    if (dtn != System.DateTime.Parse(dtTemp.ToString("yyyy-MM-dd")))
+                                    if (dtmShEndDate != System.DateTime.Parse(dtTemp.ToString("yyyy-MM-dd")))
                                     {
                                         dtmShiftsecondHalfStartDateTime = dtmShiftsecondHalfStartDateTime.AddDays(1);
                                         blnClosingNextDay = true;
@@ -1003,7 +1003,7 @@ namespace TimecheckDataProcess
                                     dtmShSecndHlfBegnTm = dtmShSecndHlfBegnTm.AddDays(1);
                                 }
                             }
-                            if ((blnIsLastOutDate != "Y") && (strLeaveDay != "Full Day"))
+                            if ((strIsHoliday != "Y") && (strLeaveDay != "Full Day"))
                             {
                                 if (dtLastOutDate < dtmShiftsecondHalfStartDateTime)
                                 {
@@ -1084,7 +1084,7 @@ namespace TimecheckDataProcess
 
                             /* linked overtime eligible concept*/
 
-                            if (blnIsLastOutDate != "Y")
+                            if (strIsHoliday != "Y")
                             {
                                 /* overtime calculation starts*/
                                 int intLevelID = System.Convert.ToInt32(GetLevelId(inEmployee_Code_Id, dtmShTotalWorkingHrs.ToString("yyyy-MM-dd")));
@@ -1187,7 +1187,7 @@ namespace TimecheckDataProcess
 
                         /* Calculating hrs Less */
                         double dblTotalHrsLess = 0;
-                        if (intShiftID != -1 && blnIsLastOutDate != "Y")
+                        if (intShiftID != -1 && strIsHoliday != "Y")
                         {
                             double dblTotalHrsLess1 = 0;
                             dblTotalHrsLess1 = shiftEndingDateTime.Hour * 60 + shiftEndingDateTime.Minute;
@@ -1215,7 +1215,7 @@ namespace TimecheckDataProcess
                         TimeSpan tsExtraHrs = new TimeSpan();
 
                         /* OT calculation*/
-                        if (blnIsLastOutDate != "Y")
+                        if (strIsHoliday != "Y")
                         {
                             if ((inOT_Eligible == "True" || InCompoffEligible == "True") && dblWorkingOverTime != 0)
                             {
@@ -1357,7 +1357,7 @@ namespace TimecheckDataProcess
                         try
                         {
                             string strUpdateQry = string.Empty;
-                            string strLunchSettingsQry = string.Empty;
+                            string strOverTimeStatusQry = string.Empty;
                             string strBreakHrs = "00";
                             string strBreakMins = "00";
                             string strLunchHrs = "00";
@@ -1385,14 +1385,14 @@ namespace TimecheckDataProcess
 
                             TimeSpan tsEarlyEntryHrs = new TimeSpan();
                             TimeSpan tsLateExitHrs = new TimeSpan();
-                            if (strInTime != "" && intShiftID != -1 && blnIsLastOutDate != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftStartingTime) > System.DateTime.Parse(strInTime))
+                            if (strInTime != "" && intShiftID != -1 && strIsHoliday != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftStartingTime) > System.DateTime.Parse(strInTime))
                             {
                                 dtTemp = System.DateTime.Parse(strShiftStartingTime);
                                 tsEarlyEntryHrs = dtTemp.Subtract(System.DateTime.Parse(strInTime));
                                 dblEarlyEntryMins = double.Parse(System.Convert.ToString(tsEarlyEntryHrs.TotalMinutes));
                                 strEarlyIn = GetTotalHours(tsEarlyEntryHrs);
                             }
-                            if (strOutTime != "" && intShiftID != -1 && blnIsLastOutDate != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftFirstHalfEndTime) < System.DateTime.Parse(strOutTime))
+                            if (strOutTime != "" && intShiftID != -1 && strIsHoliday != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftFirstHalfEndTime) < System.DateTime.Parse(strOutTime))
                             {
                                 dtTemp = System.DateTime.Parse(strOutTime);
                                 tsLateExitHrs = dtTemp.Subtract(System.DateTime.Parse(strShiftFirstHalfEndTime));
@@ -1403,7 +1403,7 @@ namespace TimecheckDataProcess
                             {
                                 if (strInTime != "" || strOutTime != "")
                                 {
-                                    if (blnIsLastOutDate != "Y" && intShiftID != -1)
+                                    if (strIsHoliday != "Y" && intShiftID != -1)
                                     {
                                         fnAttendance = "Present";
                                         anAttendance = "Present";
@@ -1442,7 +1442,7 @@ namespace TimecheckDataProcess
                             strUpdateQry = strUpdateQry + " Indate=N'" + strInDate + "' , Outdate=N'" + strOutDate + "',";
                             strUpdateQry = strUpdateQry + " Inpunch=N'" + EscapeSqlLiteral(resultInPunch) + "' , Outpunch=N'" + EscapeSqlLiteral(resultOutPunch) + "',";
 
-                            if (intApResult != 0)
+                            if (intCheckHoliday != 0)
                             {
                                 strUpdateQry = strUpdateQry + " SPEC_HOLOT1=N'" + strspecialOT1 + "',";
                                 strUpdateQry = strUpdateQry + " SPEC_HOLOTMins1=N'" + ((Spec_OTmins1 > 0) ? Convert.ToInt64(Spec_OTmins1) : 0) + "',";
@@ -1545,9 +1545,9 @@ namespace TimecheckDataProcess
                             {
                                 if (inOT_Eligible == "True" && InCompoffEligible == "True")
                                 {
-                                    strLunchSettingsQry = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
+                                    strOverTimeStatusQry = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
 
-                                    if (objDatafunction.ExeQuery(strLunchSettingsQry, "TA_Tbl_OverTimeStatus").Rows.Count > 0)
+                                    if (objDatafunction.ExeQuery(strOverTimeStatusQry, "TA_Tbl_OverTimeStatus").Rows.Count > 0)
                                     {
                                         strUpdateQry = strUpdateQry + ",OvertimeStatus = (select OverTimeStatus from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID + ")";
                                     }
@@ -1563,8 +1563,8 @@ namespace TimecheckDataProcess
                             }
                             else if (inOT_Eligible == "True" && InCompoffEligible == "True")
                             {
-                                strLunchSettingsQry = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
-                                if (objDatafunction.ExeQuery(strLunchSettingsQry, "TA_Tbl_OverTimeStatus").Rows.Count > 0)
+                                strOverTimeStatusQry = "select * from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID;
+                                if (objDatafunction.ExeQuery(strOverTimeStatusQry, "TA_Tbl_OverTimeStatus").Rows.Count > 0)
                                 {
                                     strUpdateQry = strUpdateQry + ",OvertimeStatus = (select OverTimeStatus from TA_Tbl_OverTimeStatus where Process_RecID=" + inProcess_Rec_ID + ")";
                                 }
@@ -1578,7 +1578,7 @@ namespace TimecheckDataProcess
                                 strUpdateQry += ",OvertimeStatus =NULL";
                             }
 
-                            if (intShiftID != -1 && blnIsLastOutDate != "Y")
+                            if (intShiftID != -1 && strIsHoliday != "Y")
                             {
                                 if (strInTime != "")
                                 {
@@ -1630,8 +1630,8 @@ namespace TimecheckDataProcess
                             strUpdateQry = strUpdateQry + "WHERE Process_Rec_ID = " + inProcess_Rec_ID.ToString();
                             if (strUpdateQry != string.Empty)
                             {
-                                OleDbParameter prmLogQuery = new OleDbParameter("@UpdateQuery", strUpdateQry);
-                                OleDbParameter[] prmarraySP = { prmLogQuery };
+                                OleDbParameter prmUpdateQuery = new OleDbParameter("@UpdateQuery", strUpdateQry);
+                                OleDbParameter[] prmarraySP = { prmUpdateQuery };
                                 objDatafunction.SP_Execute(prmarraySP, "Proc_Ta_UpdateProcessedDataForService");
                             }
                         }
@@ -1650,7 +1650,7 @@ namespace TimecheckDataProcess
                             DateTime dtmShEnd = new DateTime();
                             string strShStartAM = string.Empty;
                             string strShEndAM = string.Empty;
-                            if (intShiftID != -1 && intShiftID != 0 && blnIsLastOutDate != "Y")
+                            if (intShiftID != -1 && intShiftID != 0 && strIsHoliday != "Y")
                             {
                                 dtmShStart = System.DateTime.Parse(dateString + " " + strShiftStartingTime);
                                 dtmShEnd = System.DateTime.Parse(dateString + " " + strShiftEndingTime);
@@ -1776,7 +1776,7 @@ namespace TimecheckDataProcess
                                 anAttendance = "Weekly Off";
                                 attendance = "Weekly Off";
                             }
-                            if (blnIsLastOutDate == "Y")
+                            if (strIsHoliday == "Y")
                             {
                                 fnAttendance = "Holiday";
                                 anAttendance = "Holiday";
@@ -1842,14 +1842,14 @@ namespace TimecheckDataProcess
 
                             TimeSpan tsEarlyEntryHrs = new TimeSpan();
                             TimeSpan tsLateExitHrs = new TimeSpan();
-                            if (strInTime != "" && intShiftID != -1 && blnIsLastOutDate != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftStartingTime) > System.DateTime.Parse(strInTime))
+                            if (strInTime != "" && intShiftID != -1 && strIsHoliday != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftStartingTime) > System.DateTime.Parse(strInTime))
                             {
                                 dtTemp = System.DateTime.Parse(strShiftStartingTime);
                                 tsEarlyEntryHrs = dtTemp.Subtract(System.DateTime.Parse(strInTime));
                                 dblEarlyEntryMins = double.Parse(System.Convert.ToString(tsEarlyEntryHrs.TotalMinutes));
                                 strEarlyIn = GetTotalHours(tsEarlyEntryHrs);
                             }
-                            if (strOutTime != "" && intShiftID != -1 && blnIsLastOutDate != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftEndingTime) < System.DateTime.Parse(strOutTime))
+                            if (strOutTime != "" && intShiftID != -1 && strIsHoliday != "Y" && strLeaveDay != "Full Day" && System.DateTime.Parse(strShiftEndingTime) < System.DateTime.Parse(strOutTime))
                             {
                                 dtTemp = System.DateTime.Parse(strOutTime);
                                 tsLateExitHrs = dtTemp.Subtract(System.DateTime.Parse(strShiftEndingTime));
@@ -1874,7 +1874,7 @@ namespace TimecheckDataProcess
                             }
                             strUpdateQry = strUpdateQry + " ,FNAttendanceCode=N'" + fnAttendance.Replace("'", "''") + "' ,ANAttendanceCode=N'" + anAttendance.Replace("'", "''") + "'";
 
-                            if (intShiftID != -1 && blnIsLastOutDate != "Y")
+                            if (intShiftID != -1 && strIsHoliday != "Y")
                             {
                                 if (strInTime != "")
                                 {
@@ -1934,8 +1934,8 @@ namespace TimecheckDataProcess
                             strUpdateQry = strUpdateQry + ",HrsWork = NULL,TotalDays = " + (dblTotalDaysResult > 0 ? dblTotalDaysResult : 0) + ",ProcessFlag = 1 WHERE Process_Rec_ID = " + inProcess_Rec_ID.ToString();
                             if (strUpdateQry != string.Empty)
                             {
-                                OleDbParameter prmLogQuery = new OleDbParameter("@UpdateQuery", strUpdateQry);
-                                OleDbParameter[] prmarraySP = { prmLogQuery };
+                                OleDbParameter prmUpdateQuery = new OleDbParameter("@UpdateQuery", strUpdateQry);
+                                OleDbParameter[] prmarraySP = { prmUpdateQuery };
                                 objDatafunction.SP_Execute(prmarraySP, "Proc_Ta_UpdateProcessedDataForService");
                             }
                         }
@@ -1953,7 +1953,7 @@ namespace TimecheckDataProcess
                 }
                 else
                 {
-                    UpdateAttendance_PunchesNotAvailed(inProcess_Rec_ID, inEmployee_Id, inEmployee_Code_Id, inDate, blnVerifySecondHalf, intActiveSettingId, intShiftID, dtmShTotalWorkingHrs, dtableShiftDetails, shiftEndingDateTime, shedule_clockDate, iPerWeekOff, intApResult, dtableLeaveDetails, 0, 0, strLeaveCode, strLeaveCategory);
+                    UpdateAttendance_PunchesNotAvailed(inProcess_Rec_ID, inEmployee_Id, inEmployee_Code_Id, inDate, blnVerifySecondHalf, intActiveSettingId, intShiftID, dtmShTotalWorkingHrs, dtableShiftDetails, shiftEndingDateTime, shedule_clockDate, iPerWeekOff, intCheckHoliday, dtableLeaveDetails, 0, 0, strLeaveCode, strLeaveCategory);
                     if (strPackageID != null && strPackageID.Length > 0 && Convert.ToString(strPackageID[0]) != "" && Convert.ToString(strPackageID[0]) == "155")
                     {
                         UpdateAttendance_NordaNix(inEmployee_Code_Id, dtmShTotalWorkingHrs, 4, fnAttendance, anAttendance, strInTime, strOutTime, intShiftID);
@@ -1964,10 +1964,10 @@ namespace TimecheckDataProcess
             catch (Exception ex)
             {
                 string msgString = ex.Message.ToString().Replace("'", "");
-                OleDbParameter prmLogQuery = new OleDbParameter("@Process_Rec_ID", inProcess_Rec_ID);
-                OleDbParameter prmLogQuery1 = new OleDbParameter("@errorMessage", msgString);
+                OleDbParameter prmProcessRecId = new OleDbParameter("@Process_Rec_ID", inProcess_Rec_ID);
+                OleDbParameter prmErrorMessage = new OleDbParameter("@errorMessage", msgString);
 
-                OleDbParameter[] prmarraySP = { prmLogQuery, prmLogQuery1 };
+                OleDbParameter[] prmarraySP = { prmProcessRecId, prmErrorMessage };
                 objDatafunction.SP_Execute(prmarraySP, "Proc_Ta_SkipErroredDataForService");
                 WriteErrorToEventLog("DataProcess", "function : NonFlexibleHoursCalculation(); ProcessRecID : " + inProcess_Rec_ID.ToString() + "; EmployeeId : " + inEmployee_Id.ToString() + "; Date : " + inDate + "; Error : " + ex.ToString());
             }

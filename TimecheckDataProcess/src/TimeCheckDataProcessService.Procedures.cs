@@ -47,7 +47,6 @@ namespace TimecheckDataProcess
         {
             DataTable LastOut = new DataTable();
             string s_LastOut = string.Empty;
-            string strLastOutPunchType = string.Empty;
             try
             {
                 OleDbParameter parSwipeCardNo = new OleDbParameter("@Employeecode", inSwipeCardNo);
@@ -385,19 +384,19 @@ namespace TimecheckDataProcess
         /// </summary>
         public DataTable CheckPermissionAppliedorNot(string inEmployeeCodeId, DateTime dtmDate)
         {
-            DataTable dsLeaveDetails = new DataTable();
+            DataTable dsPermissionDetails = new DataTable();
             try
             {
                 OleDbParameter parinEmployeeCodeId = new OleDbParameter("@inEmployee_Code_Id", inEmployeeCodeId);
                 OleDbParameter pardtmDate = new OleDbParameter("@dtmDate", dtmDate);
                 OleDbParameter[] parOleParameter = new OleDbParameter[2] { parinEmployeeCodeId, pardtmDate };
-                dsLeaveDetails = objDatafunction.SelectDatas(parOleParameter, "Proc_Ta_GettingPermissionDetailsForService");
+                dsPermissionDetails = objDatafunction.SelectDatas(parOleParameter, "Proc_Ta_GettingPermissionDetailsForService");
             }
             catch (Exception ex)
             {
                 WriteErrorToEventLog("DataProcess", "Proc.Name:Proc_Ta_GettingPermissionDetailsForService(" + inEmployeeCodeId + "," + dtmDate + ")\r\n" + ex.Message);
             }
-            return dsLeaveDetails;
+            return dsPermissionDetails;
         }
 
         /// <summary>
@@ -449,7 +448,7 @@ namespace TimecheckDataProcess
         {
             string strQuery = string.Empty;
             string strQuery1 = string.Empty;
-            string strInPunchTime = string.Empty;
+            string strLastOutPunchType = string.Empty;
             int iLastClockID = 0;
 
             try
@@ -472,12 +471,12 @@ namespace TimecheckDataProcess
                         dsLastOutPunchType1 = objDatafunction.ExeQuery(strQuery1, "TA_Tbl_ClockDetails");
                         if ((dsLastOutPunchType1.Rows.Count > 0) && (dsLastOutPunchType1.Rows[0]["LastOut"] != DBNull.Value) && (dsLastOutPunchType1.Rows[0]["LastOut"].ToString() != string.Empty))
                         {
-                            strInPunchTime = Convert.ToString(dsLastOutPunchType1.Rows[0]["LastOut"]);
+                            strLastOutPunchType = Convert.ToString(dsLastOutPunchType1.Rows[0]["LastOut"]);
                         }
                     }
                 }
 
-                return strInPunchTime;
+                return strLastOutPunchType;
 
             }
             catch (Exception ex)

@@ -222,13 +222,13 @@ namespace TimecheckDataProcess
                 int flexiFlag = 0;
                 int earlyEntry = 0;
                 int earlyExit = 0;
-                int sPermitMinsFrmBL = 0;
+                int lateEntry = 0;
                 int lateExit = 0;
                 DataTable dtBasicDetails = new DataTable();
                 string otoption = string.Empty;
                 string OTRoundoffEnable = string.Empty;
-                double halfWOTMINSFRMBL = 0;
-                double halfHOLOTMINSFRMBL = 0;
+                double weekOffOT = 0;
+                double holidayOT = 0;
 
                 // Cleared per company so a closure date from the previous company is never reused.
                 gstrDefaultMonthClosureDate = String.Empty;
@@ -268,21 +268,21 @@ namespace TimecheckDataProcess
                     {
                         // A string value is parsed as a double with the en-US culture set in
                         // timer_Elapsed, so "." is the decimal separator.
-                        halfWOTMINSFRMBL = Convert.ToDouble(dtBasicDetails.Rows[0]["WeekOffOT"]);
+                        weekOffOT = Convert.ToDouble(dtBasicDetails.Rows[0]["WeekOffOT"]);
                     }
                     else
                     {
-                        halfWOTMINSFRMBL = 0;
+                        weekOffOT = 0;
                     }
 
                     //HalfHoliday OT Calc
                     if (dtBasicDetails.Rows[0]["HolidayOT"] != DBNull.Value && Convert.ToString(dtBasicDetails.Rows[0]["HolidayOT"]) != string.Empty)
                     {
-                        halfHOLOTMINSFRMBL = Convert.ToDouble(dtBasicDetails.Rows[0]["HolidayOT"]);
+                        holidayOT = Convert.ToDouble(dtBasicDetails.Rows[0]["HolidayOT"]);
                     }
                     else
                     {
-                        halfHOLOTMINSFRMBL = 0;
+                        holidayOT = 0;
                     }
 
                     if (dtBasicDetails.Rows[0]["otOption"] != DBNull.Value && Convert.ToString(dtBasicDetails.Rows[0]["otOption"]) != string.Empty)
@@ -314,7 +314,7 @@ namespace TimecheckDataProcess
 
                     if (dtBasicDetails.Rows[0]["LateEntry"] != DBNull.Value && Convert.ToString(dtBasicDetails.Rows[0]["LateEntry"]) != string.Empty)
                     {
-                        sPermitMinsFrmBL = Convert.ToInt16(dtBasicDetails.Rows[0]["LateEntry"]);
+                        lateEntry = Convert.ToInt16(dtBasicDetails.Rows[0]["LateEntry"]);
                     }
                     if (dtBasicDetails.Rows[0]["EarlyEntry"] != DBNull.Value && Convert.ToString(dtBasicDetails.Rows[0]["EarlyEntry"]) != string.Empty)
                     {
@@ -339,8 +339,8 @@ namespace TimecheckDataProcess
 
                     bool AllowFlexible = false;
                     string empIsFlexible = "False";
-                    string empIsOneSided = "False";
-                    string empIsWorkCalendar = "False";
+                    string empIsOTEligible = "False";
+                    string empIsCompOffEligible = "False";
                     if (dr["IsFlexible"] != DBNull.Value && Convert.ToString(dr["IsFlexible"]) != string.Empty)
                     {
                         empIsFlexible = Convert.ToString(dr["IsFlexible"]);
@@ -354,11 +354,11 @@ namespace TimecheckDataProcess
 
                     if (dr["OT_Eligible"] != DBNull.Value && Convert.ToString(dr["OT_Eligible"]) != string.Empty)
                     {
-                        empIsOneSided = Convert.ToString(dr["OT_Eligible"]);
+                        empIsOTEligible = Convert.ToString(dr["OT_Eligible"]);
                     }
                     if (dr["CompOff_Eligible"] != DBNull.Value && Convert.ToString(dr["CompOff_Eligible"]) != string.Empty)
                     {
-                        empIsWorkCalendar = Convert.ToString(dr["CompOff_Eligible"]);
+                        empIsCompOffEligible = Convert.ToString(dr["CompOff_Eligible"]);
                     }
 
                     string empLevelId = string.Empty;
@@ -371,7 +371,7 @@ namespace TimecheckDataProcess
                     {
                         try
                         {
-                            NonFlexibleHoursCalculation(long.Parse(Convert.ToString(dr["Process_Rec_ID"])), int.Parse(Convert.ToString(dr["Employee_Id"])), Convert.ToString(dr["Employee_Code_Id"]), Convert.ToString(dr["Date"]), Convert.ToString(dr["InTime"]), empIsOneSided, Convert.ToString(dr["Status"]), halfWOTMINSFRMBL, halfHOLOTMINSFRMBL, otoption, shiftId, OTRoundoffEnable, empLevelId, empIsWorkCalendar, earlyEntry, lateExit);
+                            NonFlexibleHoursCalculation(long.Parse(Convert.ToString(dr["Process_Rec_ID"])), int.Parse(Convert.ToString(dr["Employee_Id"])), Convert.ToString(dr["Employee_Code_Id"]), Convert.ToString(dr["Date"]), Convert.ToString(dr["InTime"]), empIsOTEligible, Convert.ToString(dr["Status"]), weekOffOT, holidayOT, otoption, shiftId, OTRoundoffEnable, empLevelId, empIsCompOffEligible, earlyEntry, lateExit);
                             // Continue keeps a non-flexible record from also falling through to
                             // the flexible calculation below.
                             continue;
@@ -399,7 +399,7 @@ namespace TimecheckDataProcess
                     }
                     try
                     {
-                        FlexibleHoursCalculation(long.Parse(Convert.ToString(dr["Process_Rec_ID"])), int.Parse(Convert.ToString(dr["Employee_Id"])), Convert.ToString(dr["Employee_Code_Id"]), Convert.ToString(dr["Date"]), Convert.ToString(dr["InTime"]), empIsOneSided, Convert.ToString(dr["Status"]), halfWOTMINSFRMBL, halfHOLOTMINSFRMBL, otoption, shiftId, OTRoundoffEnable, isHalf, empLevelId, empIsWorkCalendar, sPermitMinsFrmBL, earlyExit, earlyEntry, lateExit);
+                        FlexibleHoursCalculation(long.Parse(Convert.ToString(dr["Process_Rec_ID"])), int.Parse(Convert.ToString(dr["Employee_Id"])), Convert.ToString(dr["Employee_Code_Id"]), Convert.ToString(dr["Date"]), Convert.ToString(dr["InTime"]), empIsOTEligible, Convert.ToString(dr["Status"]), weekOffOT, holidayOT, otoption, shiftId, OTRoundoffEnable, isHalf, empLevelId, empIsCompOffEligible, lateEntry, earlyExit, earlyEntry, lateExit);
                     }
                     catch (Exception ex)
                     {
