@@ -145,11 +145,6 @@ namespace TimecheckDataProcess
 
         public int GetWeeklyOffShiftId(int inEmployeeId, string inClk_Date, string inEmployee_Code_Id)
         {
-            DataTable dtData = new DataTable();
-
-            string strShiftStartDate = string.Empty;
-            string strShiftEndDate = string.Empty;
-            string strSaveDate = string.Empty;
             int intReturnShiftId = 0;
             intReturnShiftId = GetShiftId(inEmployeeId, DateTime.Parse(inClk_Date), inEmployee_Code_Id);
             if (intReturnShiftId == -1)
@@ -324,7 +319,6 @@ namespace TimecheckDataProcess
         private double OverTimeRoundOff(double inOvertimeMins, long inShiftSettingId, string inIsOTRoundOff)
         {
             DataTable dtData = new DataTable();
-            string sqlSelectedStr = string.Empty;
             try
             {
 
@@ -365,7 +359,6 @@ namespace TimecheckDataProcess
         public double CalculatePhysicalWorkHours(string inSwipeCardNo, string Date)
         {
             DataTable dtData = new DataTable();
-            string sqlStr = string.Empty, dtGrace = string.Empty;
 
             double minWorked = 0;
             try
@@ -385,14 +378,12 @@ namespace TimecheckDataProcess
             }
 
             double inOnDutyHours = CalculateOnDutyWorkHours(inSwipeCardNo, Date);
-            string inOnDutyTime = ConvertMinutesToHoursMins(minWorked + inOnDutyHours);
             return (minWorked + inOnDutyHours);
         }
 
         public double CalculateOnDutyWorkHours(string inSwipeCardNo, string Date)
         {
             DataTable dtData = new DataTable();
-            string sqlStr = string.Empty, dtGrace = string.Empty;
             string strSelectQry = string.Empty;
             double minWorked = 0;
 
@@ -464,7 +455,6 @@ namespace TimecheckDataProcess
             {
                 strLeaveDay = string.Empty;
                 string strLateEntry = string.Empty; DataTable dtData = new DataTable();
-                DataTable dtDataLeave = new DataTable();
                 TimeSpan tsShiftInTime;
                 TimeSpan tsGraceInTime;
                 DateTime dtmShiftInDateTime;
@@ -553,7 +543,6 @@ namespace TimecheckDataProcess
 
         public void ResetBonusLeave(string Employee_Code_Id, DateTime dtmDate)
         {
-            string strUpdateQry = string.Empty;
             try
             {
                 OleDbParameter parEmployee_Code_Id = new OleDbParameter("@Employee_Code_Id", Employee_Code_Id);

@@ -224,13 +224,13 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                     DateTime datTemp = default(DateTime);
                     if (strInTime != string.Empty)
                     {
-                        datTemp = DateTime.Parse(strInTime.ToString());
+                        datTemp = DateTime.Parse(strInTime);
                         InTime = datTemp.TimeOfDay;
                     }
                     TimeSpan OutTime = new TimeSpan();
                     if (strOutTime != string.Empty)
                     {
-                        datTemp = DateTime.Parse(strOutTime.ToString());
+                        datTemp = DateTime.Parse(strOutTime);
                         OutTime = datTemp.TimeOfDay;
                     }
 
@@ -654,7 +654,7 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                                     {
                                                         DateTime Temp = DateTime.Parse(strCmpDate + " " + strFirsthalfend);
 
-                                                        if (dtbTempWeekDay.Rows[tempshift]["ClosingTime"] != System.DBNull.Value && dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString() != string.Empty && Convert.ToString(strShiftIDs[j]) == Convert.ToString(intShiftSettingId))
+                                                        if (dtbTempWeekDay.Rows[tempshift]["ClosingTime"] != System.DBNull.Value && dtbTempWeekDay.Rows[tempshift]["ClosingTime"].ToString() != string.Empty && strShiftIDs[j] == Convert.ToString(intShiftSettingId))
                                                         {
                                                             blnShiftMatch = true;
                                                             break;
@@ -891,7 +891,6 @@ Int64 inShiftSettingsId, String inIsOTRoundOff, String inIsHalfDayAttendance, st
                                         double dblFirstHalfMins = 0;
                                         double dblSecondHalfMins = 0;
                                         TimeSpan tsHours = datShiftWorkingHours.TimeOfDay;
-                                        double dblShiftMins = tsHours.TotalMinutes;
                                         if (strFirsthalfWrkinghrs != string.Empty)
                                         {
                                             tsHours = TimeSpan.Parse(strFirsthalfWrkinghrs);

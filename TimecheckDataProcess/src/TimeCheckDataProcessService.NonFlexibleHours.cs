@@ -60,7 +60,7 @@ namespace TimecheckDataProcess
                     OleDbParameter prmHolidayType = new OleDbParameter("@HolidayType", "G");
                     OleDbParameter prmEmployeeAutoId = new OleDbParameter("@EmployeeAutoId", inEmployee_Id);
                     OleDbParameter[] prmarraySP = { prmDateParam, prmHolidayType, prmEmployeeAutoId };
-                    intCheckHoliday = int.Parse(objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_TA_CheckHolidayForService").ToString());
+                    intCheckHoliday = objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_TA_CheckHolidayForService");
                     if (intCheckHoliday != 0)
                     {
                         anAttendance = "Holiday";
@@ -238,7 +238,7 @@ namespace TimecheckDataProcess
                     DateTime dtTemp = new DateTime();
                     if (strInTime != string.Empty)
                     {
-                        dtTemp = DateTime.Parse(System.Convert.ToString(strInTime));
+                        dtTemp = DateTime.Parse(strInTime);
                         tsStartTime = dtTemp.TimeOfDay;
                     }
 
@@ -564,7 +564,7 @@ namespace TimecheckDataProcess
                                 OleDbParameter prmClk_ID = new OleDbParameter("@clk_empid", inEmployee_Code_Id);
                                 OleDbParameter prmClk_Date = new OleDbParameter("@clk_date", dateString);
                                 OleDbParameter[] prmarraySP = { prmClk_ID, prmClk_Date };
-                                dblPollBreakHours = int.Parse(objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_Ta_TotalBreakHours").ToString());
+                                dblPollBreakHours = objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_Ta_TotalBreakHours");
                                 if (dblPollBreakHours > 0)
                                 {
                                     if ((dblTotalPresentHours - dblPollBreakHours) >= 0)
@@ -588,7 +588,7 @@ namespace TimecheckDataProcess
                                 OleDbParameter prmLevelId = new OleDbParameter("@levelid", levelId);
                                 OleDbParameter prmAddWeekOff = new OleDbParameter("@addWeekOff", iPerWeekOffFlag);
                                 OleDbParameter[] prmarraySP = { prmEmpId, prmClockDate, prmShiftId, prmLevelId, prmAddWeekOff };
-                                dblLunchHrs = int.Parse(objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_Ta_ToGetLunchHours").ToString());
+                                dblLunchHrs = objDatafunction.SP_ExecuteWithReturn(prmarraySP, "Proc_Ta_ToGetLunchHours");
                                 if (dblLunchHrs > 0)
                                 {
                                     if ((dblTotalPresentHours - dblLunchHrs) >= 0)
@@ -727,7 +727,7 @@ namespace TimecheckDataProcess
                                     {
                                         if (strLeaveDay == "First Session")
                                         {
-                                            dtLate = System.DateTime.Parse(dateString + " " + Convert.ToString("00:00"));
+                                            dtLate = System.DateTime.Parse(dateString + " 00:00");
                                         }
                                         else
                                         {
@@ -826,7 +826,7 @@ namespace TimecheckDataProcess
                                         bool blnShift = false;
                                         for (int ij = 0; ij < split.Length; ij++)
                                         {
-                                            if (dtModifytime.Rows[ik]["ClosingTime"] != DBNull.Value && dtModifytime.Rows[ik]["ClosingTime"].ToString() != string.Empty && Convert.ToString(split[ij]) == Convert.ToString(intShiftID))
+                                            if (dtModifytime.Rows[ik]["ClosingTime"] != DBNull.Value && dtModifytime.Rows[ik]["ClosingTime"].ToString() != string.Empty && split[ij] == Convert.ToString(intShiftID))
                                             {
                                                 blnShift = true;
                                                 break;
@@ -951,7 +951,7 @@ namespace TimecheckDataProcess
                             DateTime dtmShSecndHlfBegnTm = new DateTime();
                             if (strClosingTime != string.Empty)
                             {
-                                dtmShSecndHlfBegnTm = System.DateTime.Parse(dateString + " " + strClosingTime.ToString());
+                                dtmShSecndHlfBegnTm = System.DateTime.Parse(dateString + " " + strClosingTime);
                             }
                             else
                             {
@@ -1239,8 +1239,8 @@ namespace TimecheckDataProcess
                                             {
                                                 tsExtraHrs = tsWorkedTime - tsShiftWorkTime;
                                                 strOTTime = GetTotalHours(tsExtraHrs);
-                                                HourlyAddGap = Convert.ToDouble(tsExtraHrs.TotalMinutes);
-                                                dblExtraMins = Convert.ToDouble(tsExtraHrs.TotalMinutes);
+                                                HourlyAddGap = tsExtraHrs.TotalMinutes;
+                                                dblExtraMins = tsExtraHrs.TotalMinutes;
                                             }
 
                                             if (dtOTsetting.Rows[0]["AfterShiftTime"].ToString() == "True" || dtOTsetting.Rows[0]["BeforeShiftTime"].ToString() == "True")
@@ -1323,8 +1323,8 @@ namespace TimecheckDataProcess
                                     {
                                         tsExtraHrs = tsWorkedTime - tsShiftWorkTime;
                                         strOTTime = GetTotalHours(tsExtraHrs);
-                                        HourlyAddGap = Convert.ToDouble(tsExtraHrs.TotalMinutes);
-                                        dblExtraMins = Convert.ToDouble(tsExtraHrs.TotalMinutes);
+                                        HourlyAddGap = tsExtraHrs.TotalMinutes;
+                                        dblExtraMins = tsExtraHrs.TotalMinutes;
                                     }
                                 }
                                 else
@@ -1332,8 +1332,8 @@ namespace TimecheckDataProcess
                                     tsWorkedTime = tsActualHrsWork;
                                     tsExtraHrs = tsWorkedTime - tsShiftWorkTime;
                                     strOTTime = GetTotalHours(tsExtraHrs);
-                                    HourlyAddGap = Convert.ToDouble(tsExtraHrs.TotalMinutes);
-                                    dblExtraMins = Convert.ToDouble(tsExtraHrs.TotalMinutes);
+                                    HourlyAddGap = tsExtraHrs.TotalMinutes;
+                                    dblExtraMins = tsExtraHrs.TotalMinutes;
                                 }
                             }
                         }
@@ -1342,8 +1342,8 @@ namespace TimecheckDataProcess
                             tsWorkedTime = tsActualHrsWork;
                             tsExtraHrs = tsWorkedTime;
                             strOTTime = GetTotalHours(tsExtraHrs);
-                            HourlyAddGap = Convert.ToDouble(tsExtraHrs.TotalMinutes);
-                            dblExtraMins = Convert.ToDouble(tsExtraHrs.TotalMinutes);
+                            HourlyAddGap = tsExtraHrs.TotalMinutes;
+                            dblExtraMins = tsExtraHrs.TotalMinutes;
                         }
 
                         double dblTotalOTMins = 0;
@@ -1963,7 +1963,7 @@ namespace TimecheckDataProcess
             }
             catch (Exception ex)
             {
-                string msgString = ex.Message.ToString().Replace("'", "");
+                string msgString = ex.Message.Replace("'", "");
                 OleDbParameter prmProcessRecId = new OleDbParameter("@Process_Rec_ID", inProcess_Rec_ID);
                 OleDbParameter prmErrorMessage = new OleDbParameter("@errorMessage", msgString);
 

@@ -354,7 +354,7 @@ namespace TimecheckDataProcess
             }
             catch (Exception ex)
             {
-                WriteErrorToEventLog("DataProcess", "Proc.Name:Proc_TA_ShiftDetailsByIdForService(" + intShiftId + ")\r\n" + ex.Message.ToString());
+                WriteErrorToEventLog("DataProcess", "Proc.Name:Proc_TA_ShiftDetailsByIdForService(" + intShiftId + ")\r\n" + ex.Message);
             }
             return dsGetShiftDetails;
         }

@@ -24,15 +24,10 @@ namespace TimecheckDataProcess
 
         DataTable dtPermission = new DataTable();
         DataTable dtPermissionEndtime = new DataTable();
-        DataTable dtPermissionEndtimeFlexi1 = new DataTable();
-        DataTable dtPermissionEndtimeFlexi2 = new DataTable();
-        DataTable dtPermissionEndtimeFlexi3 = new DataTable();
 
         string strLeaveDay = string.Empty;
         string PackageVersion = string.Empty;
         string[] strPackageID;
-        
-        DataTable dtOvertime = new DataTable();
 
         string strspecialOT1 = "00:00";
         string strspecialOT2 = "00:00";
@@ -380,7 +375,7 @@ namespace TimecheckDataProcess
                         {
                             // Single quotes are removed from the message before it is stored with
                             // the record.
-                            string strErrorMmessage = ex.Message.ToString().Replace("'", "");
+                            string strErrorMmessage = ex.Message.Replace("'", "");
                             OleDbParameter pProcessRecid = new OleDbParameter("@Process_Rec_ID", long.Parse(Convert.ToString(dr["Process_Rec_ID"])));
                             OleDbParameter pErrorMessage = new OleDbParameter("@errorMessage", strErrorMmessage);
                             OleDbParameter[] param = new OleDbParameter[2];
@@ -403,7 +398,7 @@ namespace TimecheckDataProcess
                     }
                     catch (Exception ex)
                     {
-                        string strErrorMmessage = ex.Message.ToString().Replace("'", "");
+                        string strErrorMmessage = ex.Message.Replace("'", "");
                         OleDbParameter pProcessRecid = new OleDbParameter("@Process_Rec_ID", long.Parse(Convert.ToString(dr["Process_Rec_ID"])));
                         OleDbParameter pErrorMessage = new OleDbParameter("@errorMessage", strErrorMmessage);
                         OleDbParameter[] param = new OleDbParameter[2];
