@@ -1,4 +1,4 @@
--- Procedures of a processing pass (issue 2). Loaded after 01_schema.sql.
+-- Procedures of a processing pass. Loaded after 01_schema.sql.
 -- A company is a level with ParentId NULL or 0; CompanyId = its LevelId.
 
 DELIMITER //

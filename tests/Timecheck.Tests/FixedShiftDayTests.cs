@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Timecheck.Tests
 {
-    /// <summary>S3, S4, S5, S8: the fixed-shift day (NonFlexibleHoursCalculation) through a pass.</summary>
+    /// <summary>The fixed-shift day (NonFlexibleHoursCalculation) through a pass.</summary>
     public class FixedShiftDayTests
     {
         readonly int company;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Timecheck.Tests
 {
-    /// <summary>S6: the flexible-hours day (FlexibleHoursCalculation) through a pass.</summary>
+    /// <summary>The flexible-hours day (FlexibleHoursCalculation) through a pass.</summary>
     public class FlexibleDayTests
     {
         readonly int company;

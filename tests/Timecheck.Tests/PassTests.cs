@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Timecheck.Tests
 {
-    /// <summary>S1, S2, S7: the service's start, its pass over the companies, and a failing row.</summary>
+    /// <summary>The service's start, its pass over the companies, and a failing row.</summary>
     public class PassTests
     {
         public PassTests()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Timecheck.Tests
 {
-    /// <summary>W1, W2: the web site part through nginx and fastcgi-mono-server4, started by its own script.</summary>
+    /// <summary>The web site part through nginx and fastcgi-mono-server4, started by its own script.</summary>
     public class WebSiteTests
     {
         const string PageUrl = "http://127.0.0.1:8080/Default.aspx";
