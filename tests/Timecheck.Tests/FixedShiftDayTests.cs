@@ -34,7 +34,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S3_PresentDayGetsPunchesLateInEarlyOutAndHours()
+        public void PresentDayGetsPunchesLateInEarlyOutAndHours()
         {
             Seed.Punch("E1", day.AddHours(9).AddMinutes(20), day.AddHours(13).AddMinutes(5));
             Seed.Punch("E1", day.AddHours(13).AddMinutes(40), day.AddHours(16).AddMinutes(30));
@@ -78,7 +78,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S4_DaysWithoutPunchesAreAbsentWeeklyOffHolidayLeaveOrPermission()
+        public void DaysWithoutPunchesAreAbsentWeeklyOffHolidayLeaveOrPermission()
         {
             int casual = LeaveType("CL");
             WeeklyOff(Seed.Today.AddDays(-6));
@@ -104,7 +104,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S5_OvertimeAfterTheShiftIsCountedAndApproved()
+        public void OvertimeAfterTheShiftIsCountedAndApproved()
         {
             Db.Exec("UPDATE TA_Tbl_BasicShiftSettings SET DefinedWorkhrs = 1 WHERE CompanyId = ?", company);
             Db.Exec("UPDATE TA_Tbl_Shifts SET Shift_MinTimeOT = '00:30', Shift_MaxTimeOT = '04:00' WHERE ShiftId = ?", shift);
@@ -144,7 +144,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S8_BonusLeaveIsCreditedForAWorkedWeeklyOffAndResetWhenTheDayIsNoLongerWorked()
+        public void BonusLeaveIsCreditedForAWorkedWeeklyOffAndResetWhenTheDayIsNoLongerWorked()
         {
             Db.Exec("UPDATE TA_Tbl_Employees SET CompOff_Eligible = 1 WHERE Employee_Id = ?", employee);
             WeeklyOff(day);

@@ -37,7 +37,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S6_FlexibleEmployeeDaysAreCalculatedOnTheHoursWorked()
+        public void FlexibleEmployeeDaysAreCalculatedOnTheHoursWorked()
         {
             DateTime absent = day.AddDays(-1);
             DateTime additionalOff = day.AddDays(-2);

@@ -27,7 +27,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S1_OnStartRunsPassesOnTheTimerAndOnStopStopsIt()
+        public void OnStartRunsPassesOnTheTimerAndOnStopStopsIt()
         {
             int company = Seed.Company("Acme", Seed.Today.AddDays(-2));
             Seed.Employee("E1", company);
@@ -46,7 +46,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S2_PassFillsAndProcessesTheRowsOfEveryEmployeeOfEveryCompany()
+        public void PassFillsAndProcessesTheRowsOfEveryEmployeeOfEveryCompany()
         {
             int first = Seed.Company("Acme", Seed.Today.AddDays(-3));
             int second = Seed.Company("Bolt", Seed.Today.AddDays(-2));
@@ -67,7 +67,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S7_FailingRowIsFlaggedWithItsMessageAndLogged()
+        public void FailingRowIsFlaggedWithItsMessageAndLogged()
         {
             int company = Seed.Company("Acme", Seed.Today.AddDays(-2));
             int shift = Seed.DayShift(company);
@@ -86,7 +86,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void S9_LicenceRowThatTheDecryptorRefusesStopsThePassBeforeAnyCompany()
+        public void LicenceRowThatTheDecryptorRefusesStopsThePassBeforeAnyCompany()
         {
             Seed.Employee("E1", Seed.Company("Acme", Seed.Today.AddDays(-2)));
             Db.Exec("INSERT INTO TA_Tbl_LIC_Details (PackageVersion) VALUES ('155.1')");

@@ -36,7 +36,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void W1_DefaultPageIsServed()
+        public void DefaultPageIsServed()
         {
             string html = GetPage();
             Assert.Contains("FooterForgotPwd1_Label1", html);
@@ -44,7 +44,7 @@ namespace Timecheck.Tests
         }
 
         [Fact]
-        public void W2_FooterShowsCopyRightInfoFromWebConfig()
+        public void FooterShowsCopyRightInfoFromWebConfig()
         {
             string expected = XDocument.Load(Path.Combine(WebSiteFolder(), "src", "web.config"))
                 .Descendants("add").First(a => (string)a.Attribute("key") == "Footer_CopyRightInfo")
